@@ -1,0 +1,14 @@
+/*
+ * Syntax tree node carrying a read-only text literal value.
+ */
+namespace Calc.AST
+{
+    public class ExpLiteralString : Exp
+    {
+        private readonly string _value;
+
+        public string Value { get { return _value; } }
+
+        public override void acceptVisitor(Visitor v) { }
+    }
+}

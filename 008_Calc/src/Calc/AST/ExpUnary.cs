@@ -1,0 +1,19 @@
+/*
+ * Syntax tree node pairing a one-operand operator with the single operand expression it applies
+ * to.
+ */
+namespace Calc.AST
+{
+    public class ExpUnary : Exp
+    {
+        private readonly ExpUnaryOperator _operator;
+
+        private readonly Exp _exp;
+
+        public override void acceptVisitor(Visitor v) { }
+
+        public Exp Exp { get { return _exp; } }
+
+        public ExpUnaryOperator Operator { get { return _operator; } }
+    }
+}

@@ -1,0 +1,14 @@
+/*
+ * Syntax tree node naming a variable by its read-only name string.
+ */
+namespace Calc.AST
+{
+    public class ExpVar : Exp
+    {
+        private readonly string _name;
+
+        public string Name { get { return _name; } }
+
+        public override void acceptVisitor(Visitor v){ }
+    }
+}
