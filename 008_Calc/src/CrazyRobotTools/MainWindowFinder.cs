@@ -54,6 +54,8 @@ namespace CrazyRobotTools
 
 namespace WindowInterop
 {
+    public delegate bool WindowEnumProc(IntPtr hWnd, IntPtr lParam);
+
     internal partial class WindowEnumerator
     {
         [DllImport("USER32.DLL", EntryPoint = "GetWindow", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Auto, ExactSpelling = true, PreserveSig = true, SetLastError = false)]

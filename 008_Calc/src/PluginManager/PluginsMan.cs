@@ -16,7 +16,6 @@ using System.Xml.Serialization;
 
 using SolsaRen;
 
-using CrazyRobotTools.AES;
 
 namespace PluginManager
 {

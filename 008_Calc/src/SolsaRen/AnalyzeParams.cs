@@ -10,10 +10,9 @@ using Calc;
 using Calc.AST;
 using Calc.Interpreter;
 using Calc.Interpreter.Var;
-using Calc.Lang;
 using Calc.Parser;
-using Calc.Parser.Expressions;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 
 
 namespace SolsaRen
@@ -27,7 +26,7 @@ namespace SolsaRen
         /// <summary>
         /// 在输入中定义的变量
         /// </summary>
-        private Variable lm_Vars = new Variable();
+        private Dictionary<string, Variable> lm_Vars = new Dictionary<string, Variable>();
 
         /// <summary>
         /// 上次运算后输出

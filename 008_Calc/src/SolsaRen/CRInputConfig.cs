@@ -8,16 +8,13 @@
 using System;
 using Calc.Interpreter.Var;
 using System.Runtime.CompilerServices;
-using ServerInterface;
 using System.Collections.Concurrent;
 using System.Xml.Serialization;
 using CrazyRobotTools;
 using Calc;
 using Calc.AST;
 using Calc.Interpreter;
-using Calc.Lang;
 using Calc.Parser;
-using Calc.Parser.Expressions;
 
 
 namespace SolsaRen

@@ -113,6 +113,24 @@ namespace SolsaRen
     /// </summary>
     /// <param name="messageQueueObject">消息对象</param>
     public delegate void SaveMessageQueueObjectDelegate(MessageQueueObject messageQueueObject);
+    /// <summary>
+    /// 委托函数:最后一个模块运行完毕
+    /// </summary>
+    /// <param name="PreviousCRPlugin">最后一个模块</param>
+    /// <param name="Variables">环境参数</param>
+    public delegate void OutputDelegate(CRPlugin PreviousCRPlugin, CRVariable Variables);
+    /// <summary>
+    /// 委托函数:线程运行完毕后的输出
+    /// </summary>
+    public delegate void ThreadOutputWithVariablesDelegate(CRVariable o);
+    /// <summary>
+    /// 委托函数:解锁等待数量小于某个插件数量的所有插件
+    /// </summary>
+    public delegate void UnlockWaitingTaskCountSmallerThanDelegate(string classid, int waittingCount, int runningCount);
+    /// <summary>
+    /// 委托函数:一个参数,一个返回值
+    /// </summary>
+    public delegate TResult Function<T, TResult>(T arg);
 
     /// <summary>
     /// 模块类,存储预告类,是最基本的一个类
@@ -607,6 +625,16 @@ namespace SolsaRen
         /// 介绍
         /// </summary>
         public abstract string Intro { get; }
+
+        /// <summary>
+        /// 插件类型,模块类都是代码类型
+        /// </summary>
+        public virtual XCRPluginType PluginType { get { return XCRPluginType.Code; } }
+
+        /// <summary>
+        /// 插件的唯一长名称
+        /// </summary>
+        public virtual string PluginLongType { get { return GetType().FullName; } }
         #endregion
 
         #region 和文件读取,写入路径相关

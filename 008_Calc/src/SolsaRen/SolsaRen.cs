@@ -9,7 +9,19 @@ namespace SolsaRen
         CrazyRobot,
         CrazyRobotServer,
         CrazyRobotConsole,
-        TelteRiaWCFService
+        TelteRiaWCFService,
+        Html,
+        CR_Shell
+    }
+    /// <summary>
+    /// 插件类型
+    /// </summary>
+    public enum XCRPluginType
+    {
+        Code,
+        Compilator,
+        VM,
+        BGenerators
     }
     public enum SyntaxGroupPostionTagType
     {

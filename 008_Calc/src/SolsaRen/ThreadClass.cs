@@ -8,10 +8,8 @@ using CrazyRobotTools;
 using Calc.AST;
 using Calc.Interpreter;
 using Calc.Interpreter.Var;
-using Calc.Lang;
 using Calc.Parser;
 using Calc;
-using Calc.Parser.Expressions;
 
 
 namespace SolsaRen

@@ -9,6 +9,8 @@ namespace Calc.AST
 
         public bool Value { get { return _value; } }
 
-        public override void acceptVisitor(Visitor v) { }
+        public ExpLiteralBool(bool value) : base(ExpType.LITERAL_BOOL) { _value = value; }
+
+        public override void acceptVisitor(Visitor v) { v.visitExpLiteralBool(this); }
     }
 }

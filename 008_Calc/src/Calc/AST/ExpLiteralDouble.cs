@@ -9,7 +9,9 @@ namespace Calc.AST
 
         public double Value { get { return _value; } }
 
-        public override void acceptVisitor(Visitor v) { }
+        public ExpLiteralDouble(double value) : base(ExpType.LITERAL_DOUBLE) { _value = value; }
+
+        public override void acceptVisitor(Visitor v) { v.visitExpLiteralDouble(this); }
 
     }
 }

@@ -9,6 +9,8 @@ namespace Calc.AST
 
         public long Value { get { return _value; } }
 
-        public override void acceptVisitor(Visitor v) { }
+        public ExpLiteralInt(long value) : base(ExpType.LITERAL_INT) { _value = value; }
+
+        public override void acceptVisitor(Visitor v) { v.visitExpLiteralInt(this); }
     }
 }

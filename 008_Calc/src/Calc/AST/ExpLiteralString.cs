@@ -9,6 +9,8 @@ namespace Calc.AST
 
         public string Value { get { return _value; } }
 
-        public override void acceptVisitor(Visitor v) { }
+        public ExpLiteralString(string value) : base(ExpType.LITERAL_STRING) { _value = value; }
+
+        public override void acceptVisitor(Visitor v) { v.visitExpLiteralString(this); }
     }
 }

@@ -10,7 +10,9 @@ namespace Calc.AST
 
         private readonly Exp _exp;
 
-        public override void acceptVisitor(Visitor v) { }
+        public ExpUnary(ExpUnaryOperator op, Exp exp) : base(ExpType.UNARY) { _operator = op; _exp = exp; }
+
+        public override void acceptVisitor(Visitor v) { v.visitExpUnary(this); }
 
         public Exp Exp { get { return _exp; } }
 

@@ -9,6 +9,8 @@ namespace Calc.AST
 
         public string Name { get { return _name; } }
 
-        public override void acceptVisitor(Visitor v){ }
+        public ExpVar(string name) : base(ExpType.VAR) { _name = name; }
+
+        public override void acceptVisitor(Visitor v) { v.visitExpVar(this); }
     }
 }

@@ -10,7 +10,7 @@ namespace Calc.AST
     /// <summary>
     /// define enums for binary operators
     /// </summary>
-    public enum ExpBinaryOperator { PLUS, MINUS, TIMES, DIV, EQUAL, NOTEQUAL, LT, GT, LTE, GTE, MOD, CON, AND, OR };
+    public enum ExpBinaryOperator { PLUS, MINUS, TIMES, DIV, EQUAL, NOTEQUAL, LT, GT, LTE, GTE, MOD, CON, AND, OR, EXP };
     /// <summary>
     /// define enums for unary operators
     /// </summary>

@@ -33,14 +33,14 @@ namespace Calc.Interpreter.Var
             get
             {
                 // 0 Default routed implementation :
-                return Calc.Interpreter.VarType.Bool;
+                return VarType.BOOL;
             }
         }
         public Variable unaryOperation(ExpUnaryOperator oper)
         {
             switch (oper)
             {
-                case ExpUnaryOperator.Not:
+                case ExpUnaryOperator.NOT:
                     return new VarBool(!value);
 
             }
@@ -52,17 +52,17 @@ namespace Calc.Interpreter.Var
         {
             switch (oper)
             {
-                case ExpBinaryOperator.LogicalAnd:
+                case ExpBinaryOperator.AND:
                     // The right operand arrives already computed, so && only skips its toBoolean
                     // call; e.g. false And a VarDouble 2.5 gives false without reading it.
                     return new VarBool(value && rhs.toBoolean());
-                case ExpBinaryOperator.LogicalOr:
+                case ExpBinaryOperator.OR:
                     return new VarBool(value || rhs.toBoolean());
-                case ExpBinaryOperator.Equ:
+                case ExpBinaryOperator.EQUAL:
                     // Compares truth values, so true Equ a VarDouble 3.0 gives true because 3.0 is
                     // nonzero.
                     return new VarBool(value == rhs.toBoolean());
-                case ExpBinaryOperator.NotEqu:
+                case ExpBinaryOperator.NOTEQUAL:
                     return new VarBool(value != rhs.toBoolean());
             }
             // The message includes the right operand through its ToString.

@@ -26,17 +26,17 @@ namespace Calc.Interpreter.Var
             get
             {
                 // 0 Default routed implementation :
-                return Calc.Interpreter.VarType.Double;
+                return VarType.DOUBLE;
             }
         }
         public Variable unaryOperation(ExpUnaryOperator oper)
         {
             switch (oper)
             {
-                case ExpUnaryOperator.Plus:
+                case ExpUnaryOperator.POSITIVE:
                     // Returns this same instance, since its value can't change.
                     return this;
-                case ExpUnaryOperator.Minus:
+                case ExpUnaryOperator.NEGATIVE:
                     return new VarDouble(-value);
             }
             throw new InterpreterException(
@@ -47,13 +47,13 @@ namespace Calc.Interpreter.Var
         {
             switch (oper)
             {
-                case ExpBinaryOperator.Add:
+                case ExpBinaryOperator.PLUS:
                     return new VarDouble(value + rhs.toDouble());
-                case ExpBinaryOperator.Subtract:
+                case ExpBinaryOperator.MINUS:
                     return new VarDouble(value - rhs.toDouble());
-                case ExpBinaryOperator.Multiply:
+                case ExpBinaryOperator.TIMES:
                     return new VarDouble(value * rhs.toDouble());
-                case ExpBinaryOperator.Divide:
+                case ExpBinaryOperator.DIV:
                 {
                     // Only a divisor equal to 0.0 is rejected, and -0.0 counts as equal to it. A
                     // tiny nonzero divisor such as 1e-320 still divides and can give infinity.
@@ -64,22 +64,22 @@ namespace Calc.Interpreter.Var
                     }
                     return new VarDouble(value / q);
                 }
-                case ExpBinaryOperator.Equ:
+                case ExpBinaryOperator.EQUAL:
                     // Uses exact double equality, so 0.1 plus 0.2 Equ 0.3 gives false, because the
                     // sum is 0.30000000000000004.
                     return new VarBool(value == rhs.toDouble());
-                case ExpBinaryOperator.NotEqu:
+                case ExpBinaryOperator.NOTEQUAL:
                     return new VarBool(value != rhs.toDouble());
-                case ExpBinaryOperator.Lt:
+                case ExpBinaryOperator.LT:
                     return new VarBool(value < rhs.toDouble());
-                case ExpBinaryOperator.Gt:
+                case ExpBinaryOperator.GT:
                     return new VarBool(value > rhs.toDouble());
-                case ExpBinaryOperator.LtEq:
+                case ExpBinaryOperator.LTE:
                     return new VarBool(value <= rhs.toDouble());
-                case ExpBinaryOperator.GtEq:
+                case ExpBinaryOperator.GTE:
                     return new VarBool(value >= rhs.toDouble());
 
-                case ExpBinaryOperator.Mod:
+                case ExpBinaryOperator.MOD:
                 {
                     double q = rhs.toDouble();
                     if (q == 0.0)
@@ -91,7 +91,7 @@ namespace Calc.Interpreter.Var
                     // while 4 Mod 3 gives 1.
                     return new VarDouble(Math.IEEERemainder(value, q));
                 }
-                case ExpBinaryOperator.Exp:
+                case ExpBinaryOperator.EXP:
                     // Zero is not checked here: 0 Exp -1 gives infinity, and a negative base with
                     // a fractional exponent, like -8 Exp 0.5, gives NaN.
                     return new VarDouble(Math.Pow(value, rhs.toDouble()));

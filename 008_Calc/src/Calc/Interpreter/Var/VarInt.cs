@@ -51,7 +51,7 @@ namespace Calc.Interpreter.Var
 		{
 			get
 			{
-				return (VarType.VarIntType);
+				return (VarType.INT);
 			}
 		}
 
@@ -72,12 +72,12 @@ namespace Calc.Interpreter.Var
 			{
 			
 
-				case ExpUnaryOperator.UnaryMinus:
+				case ExpUnaryOperator.NEGATIVE:
 					// Example: UnaryMinus on 5 yields a new VarInt of -5; UnaryPlus returns a
 					// fresh instance with the same value rather than this.
 					return (new VarInt(-val));
 
-				case ExpUnaryOperator.UnaryPlus:
+				case ExpUnaryOperator.POSITIVE:
 					return (new VarInt(+val));
 
 				default:
@@ -107,7 +107,7 @@ namespace Calc.Interpreter.Var
 			switch(oper)
 			{
 
-				case ExpBinaryOperator.Addition:
+				case ExpBinaryOperator.PLUS:
 					// Only a VarInt right operand is accepted; a VarString holding "2" is not
 					// converted, so 1 + "2" yields null.
 					if(rhs is VarInt)
@@ -120,7 +120,7 @@ namespace Calc.Interpreter.Var
 					}
 
 				// Operand order matters here: this instance is the left side, so 7 - 2 gives 5.
-				case ExpBinaryOperator.Subtraction:
+				case ExpBinaryOperator.MINUS:
 					if(rhs is VarInt)
 						return (new VarInt(val - ((VarInt)rhs).val));
 					else
@@ -130,7 +130,7 @@ namespace Calc.Interpreter.Var
 						return(null);
 					}
 
-				case ExpBinaryOperator.Multiplication:
+				case ExpBinaryOperator.TIMES:
 					if(rhs is VarInt)
 						return (new VarInt(((VarInt)rhs).val * val));
 					else
@@ -142,7 +142,7 @@ namespace Calc.Interpreter.Var
 
 				// Long division truncates toward zero, so 7 / 2 gives 3 and -7 / 2 gives -3; a
 				// zero right operand throws DivideByZeroException rather than returning null.
-				case ExpBinaryOperator.Division:
+				case ExpBinaryOperator.DIV:
 					if(rhs is VarInt)
 						return (new VarInt(val / ((VarInt)rhs).val));
 					else
@@ -153,7 +153,7 @@ namespace Calc.Interpreter.Var
 					}
 
 				// Comparisons return a VarInt, not a bool: 3 > 2 gives 1 and 2 > 3 gives 0.
-				case ExpBinaryOperator.BigerThan:
+				case ExpBinaryOperator.GT:
 					if(rhs is VarInt)
 						return (new VarInt(val > (((VarInt)rhs).val) ? 1 : 0));
 					else
@@ -163,7 +163,7 @@ namespace Calc.Interpreter.Var
 						return(null);
 					}
 
-				case ExpBinaryOperator.LessThan:
+				case ExpBinaryOperator.LT:
 					if(rhs is VarInt)
 						return (new VarInt(val < (((VarInt)rhs).val) ? 1 : 0));
 					else
@@ -173,7 +173,7 @@ namespace Calc.Interpreter.Var
 						return(null);
 					}
 
-				case ExpBinaryOperator.BigerOrEqualThan:
+				case ExpBinaryOperator.GTE:
 					if(rhs is VarInt)
 						return (new VarInt(val >= (((VarInt)rhs).val) ? 1 : 0));
 					else
@@ -183,7 +183,7 @@ namespace Calc.Interpreter.Var
 						return(null);
 					}
 
-				case ExpBinaryOperator.LessOrEqualThan:
+				case ExpBinaryOperator.LTE:
 					if(rhs is VarInt)
 						return (new VarInt(val <= (((VarInt)rhs).val) ? 1 : 0));
 					else
@@ -193,7 +193,7 @@ namespace Calc.Interpreter.Var
 						return(null);
 					}
 
-				case ExpBinaryOperator.Equal:
+				case ExpBinaryOperator.EQUAL:
 					if(rhs is VarInt)
 						return (new VarInt(val == (((VarInt)rhs).val) ? 1 : 0));
 					else
@@ -203,7 +203,7 @@ namespace Calc.Interpreter.Var
 						return(null);
 					}
 
-				case ExpBinaryOperator.Inequal:
+				case ExpBinaryOperator.NOTEQUAL:
 					if(rhs is VarInt)
 						return (new VarInt(val != (((VarInt)rhs).val) ? 1 : 0));
 					else

@@ -45,7 +45,7 @@ namespace Calc.Interpreter.Var
 		{
 			get
 			{
-				return (VarType.VarStringType);
+				return (VarType.STRING);
 			}
 		}
 
@@ -92,7 +92,7 @@ namespace Calc.Interpreter.Var
 			switch(oper)
 			{
 
-				case ExpBinaryOperator.Addition:
+				case ExpBinaryOperator.PLUS:
 				{
 					// Concatenation puts this value first: "ab" + "cd" gives "abcd". A VarInt
 					// right operand is not converted, so "a" + 1 yields null.
@@ -106,7 +106,7 @@ namespace Calc.Interpreter.Var
 					}
 				}
 
-				case ExpBinaryOperator.Equal:
+				case ExpBinaryOperator.EQUAL:
 					// String == compares contents ordinally, so two separate instances holding
 					// "abc" give 1, and "abc" against "ABC" gives 0.
 					if(rhs is VarString)
@@ -118,7 +118,7 @@ namespace Calc.Interpreter.Var
 						return(null);
 					}
 
-				case ExpBinaryOperator.Inequal:
+				case ExpBinaryOperator.NOTEQUAL:
 					if(rhs is VarString)
 						return (new VarInt(val != (((VarString)rhs).val) ? 1 : 0));
 					else
