@@ -107,7 +107,6 @@ namespace CR_Plugin
                     }
                     // Flush before closing makes sure all buffered bytes reach the file.
                     filestream.Flush();
-                    filestream.Seek(0, SeekOrigin.Begin);
                     filestream.Close();
                 }
                 else

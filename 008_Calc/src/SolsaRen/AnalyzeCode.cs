@@ -86,10 +86,15 @@ namespace SolsaRen
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void UnlockWaitingTaskCountSmallerThan(string classid, int waittingCount, int runningCount)
         {
+            if (UnlockWaitingTaskCountSmallerThanPlugin != null)
+                UnlockWaitingTaskCountSmallerThanPlugin(classid, waittingCount, runningCount);
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool SaveMessageQueueObjectCode(MessageQueueObject messageQueueObject)
         {
+            if (SaveMessageQueueObject == null)
+                return false;
+            SaveMessageQueueObject(messageQueueObject);
             return true;
         }
         /// <summary>
@@ -148,7 +153,86 @@ namespace SolsaRen
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int Analyze()
         {
-            return 0;
+            CRPluginByQueue = new List<CRPlugin>();
+            CRPluginByEditorLine = new Dictionary<int, CRPlugin>();
+            m_FirstPluginInfo = null;
+            m_LastPluginInfo = null;
+            string[] m_Lines = (Code ?? string.Empty).Split('\n');
+            for (int i = 0; i < m_Lines.Length; i++)
+            {
+                string m_Line = m_Lines[i].Trim();
+                if (m_Line.Length == 0 || m_Line.StartsWith("//"))
+                    continue;
+                int m_Line1 = i + 1;
+                Match m_Match = StatementPattern.Match(m_Line);
+                CRPlugin m_Prototype = null;
+                if (!m_Match.Success || CRPluginList == null || !CRPluginList.TryGetValue(m_Match.Groups["Name"].Value, out m_Prototype))
+                {
+                    HasError = true;
+                    LastErrorMessage = "第" + m_Line1 + "行: " + (m_Match.Success ? "没有找到命令 " + m_Match.Groups["Name"].Value : "语法错误 " + m_Line);
+                    if (WriteLineOutput != null)
+                        WriteLineOutput(LastErrorMessage);
+                    continue;
+                }
+                if (m_Prototype.CRPluginList == null)
+                    m_Prototype.CRPluginList = new List<CRPlugin>(CRPluginList.Values);
+                CRPlugin m_Plugin = m_Prototype.CreateObject(m_Prototype.PluginName, m_Match.Groups["Expression"].Value, m_Line1, m_Line1);
+                SetPluginHost(m_Plugin);
+                if (m_LastPluginInfo != null)
+                {
+                    CRPlugin m_Next = m_Plugin;
+                    CRPlugin m_Previous = m_LastPluginInfo;
+                    m_Previous.Output += delegate(CRVariable m_Variables)
+                    {
+                        m_Next.Input(m_Previous, m_Variables);
+                        m_Next.Run();
+                    };
+                }
+                if (m_FirstPluginInfo == null)
+                    m_FirstPluginInfo = m_Plugin;
+                m_Plugin.FirstCRPlugin = m_FirstPluginInfo;
+                CRPluginByQueue.Add(m_Plugin);
+                CRPluginByEditorLine[m_Line1] = m_Plugin;
+                m_LastPluginInfo = m_Plugin;
+            }
+            if (m_LastPluginInfo != null)
+            {
+                CRPlugin m_Last = m_LastPluginInfo;
+                m_Last.Output += delegate(CRVariable m_Variables) { EndOutput(m_Last, m_Variables); };
+            }
+            return CRPluginByQueue.Count;
+        }
+        /// <summary>
+        /// 一行语句: 命令名(参数);
+        /// </summary>
+        private static readonly Regex StatementPattern = new Regex(@"^(?<Name>[^\s(]+)\s*\((?<Expression>.*)\)\s*;?$");
+        /// <summary>
+        /// 把宿主的设置和委托交给模块
+        /// </summary>
+        private void SetPluginHost(CRPlugin m_Plugin)
+        {
+            m_Plugin.CRHost = CRHost;
+            m_Plugin.Host = Host;
+            m_Plugin.IsFromCR = IsFromCR;
+            m_Plugin.IsInnerCR = IsInnerCR;
+            m_Plugin.CRClassID = ClassID;
+            m_Plugin.GetCRFilePath += GetCRFilePathInput;
+            m_Plugin.WriteLineOutput += WriteLineOutput;
+            m_Plugin.WriteOutput += WriteOutput;
+            m_Plugin.DrawImageOutput += DrawImageOutput;
+            m_Plugin.ClearWriteLineOutput += ClearWriteLineOutput;
+            m_Plugin.IAmStart += IAmStart;
+            m_Plugin.IAmStop += IAmStop;
+            m_Plugin.IAmError += IAmError;
+            m_Plugin.IStartRunCR += IStartRunCR;
+            m_Plugin.LocalRunCR += LocalRunCR;
+            m_Plugin.IAmBreakPoint += BreakPointPause;
+            m_Plugin.HasBreakPoint = BreakPointLines != null && BreakPointLines.Contains(m_Plugin.PluginAtLine);
+            m_Plugin.SetMaxRunningCount = SetMaxRunningCount;
+            m_Plugin.ServerGetWaitingTaskCount = ServerGetWaitingTaskCount;
+            m_Plugin.ClearCrFromServerQueue = ClearCrFromServerQueue;
+            m_Plugin.SaveMessageQueueObject = SaveMessageQueueObject;
+            UnlockWaitingTaskCountSmallerThanPlugin += m_Plugin.UnlockWaitingTaskCountSmallerThanPlugin;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void ProcessSyntaxGroups(IDictionary<string, IList<NumberHolder>> m_ListDictionaryBySyntaxGroupName)
@@ -167,6 +251,8 @@ namespace SolsaRen
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void EndOutput(CRPlugin PreviousCRPlugin, CRVariable Variables)
         {
+            if (LastPluginRunned != null)
+                LastPluginRunned(PreviousCRPlugin, Variables);
         }
         public CRPlugin m_LastPluginInfo;
         /// <summary>

@@ -11,6 +11,7 @@ using Calc.AST;
 using Calc.Interpreter;
 using Calc.Interpreter.Var;
 using Calc.Parser;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 
@@ -54,7 +55,86 @@ namespace SolsaRen
         /// </summary>
         public static object GetValue(object _InValue)
         {
-            return null;
+            if (_InValue == null || _InValue is Variable)
+                return _InValue;
+            if (_InValue is string)
+                return new VarString((string)_InValue);
+            if (_InValue is bool)
+                return new VarBool((bool)_InValue);
+            if (_InValue is double || _InValue is float || _InValue is decimal)
+                return new VarDouble(System.Convert.ToDouble(_InValue));
+            if (_InValue is long || _InValue is int || _InValue is short || _InValue is byte || _InValue is uint || _InValue is ushort || _InValue is sbyte)
+                return new VarInt(System.Convert.ToInt64(_InValue));
+            return new VarString(_InValue.ToString());
+        }
+
+        /// <summary>
+        /// 最近一次计算的结果
+        /// </summary>
+        private Variable m_Result;
+
+        /// <summary>
+        /// 取得参数字符串的解析结果(缓存的副本)
+        /// </summary>
+        private static ParamsList GetParamsList(string m_ParamsString)
+        {
+            return m_ParamsList.GetOrAdd(m_ParamsString ?? string.Empty, ParseParamsList).Clone();
+        }
+
+        /// <summary>
+        /// 在顶层逗号处分开参数,分成输入表达式,输出名和对象名
+        /// </summary>
+        private static ParamsList ParseParamsList(string m_ParamsString)
+        {
+            ParamsList m_List = new ParamsList { InParamsList = new ArrayList(), OutParamsList = new ArrayList(), ObjParamsList = new ArrayList() };
+            int m_Depth = 0, m_Start = 0;
+            bool m_InString = false;
+            for (int i = 0; i <= m_ParamsString.Length; i++)
+            {
+                char c = i < m_ParamsString.Length ? m_ParamsString[i] : ',';
+                if (c == '"')
+                    m_InString = !m_InString;
+                else if (!m_InString && c == '(')
+                    m_Depth++;
+                else if (!m_InString && c == ')')
+                    m_Depth--;
+                else if (!m_InString && m_Depth == 0 && c == ',')
+                {
+                    string m_Param = m_ParamsString.Substring(m_Start, i - m_Start).Trim();
+                    m_Start = i + 1;
+                    if (m_Param.Length == 0 && i == m_ParamsString.Length && m_List.InParamsList.Count + m_List.OutParamsList.Count + m_List.ObjParamsList.Count == 0)
+                        break;
+                    if (m_Param.StartsWith("out "))
+                        m_List.OutParamsList.Add(m_Param.Substring(4).Trim());
+                    else if (m_Param.StartsWith("输出到 "))
+                        m_List.OutParamsList.Add(m_Param.Substring(4).Trim());
+                    else if (m_Param.StartsWith("obj "))
+                        m_List.ObjParamsList.Add(m_Param.Substring(4).Trim());
+                    else
+                        m_List.InParamsList.Add(ExpParser.Parse(m_Param));
+                }
+            }
+            return m_List;
+        }
+
+        /// <summary>
+        /// 计算一个表达式
+        /// </summary>
+        private Variable Evaluate(Exp exp)
+        {
+            exp.acceptVisitor(this);
+            return m_Result;
+        }
+
+        /// <summary>
+        /// 计算参数列表中的所有输入表达式
+        /// </summary>
+        private Variable[] Evaluate(ParamsList m_List)
+        {
+            Variable[] m_Values = new Variable[m_List.InParamsList.Count];
+            for (int i = 0; i < m_Values.Length; i++)
+                m_Values[i] = Evaluate((Exp)m_List.InParamsList[i]);
+            return m_Values;
         }
 
         /// <summary>
@@ -94,9 +174,10 @@ namespace SolsaRen
         /// <param name="m_ObjParams">返回操作对象列表</param>
         public void Analyze(string m_ParamsString, out Variable[] m_InParams, out string[] m_OutParams, out string[] m_ObjParams)
         {
-            m_InParams = null;
-            m_OutParams = null;
-            m_ObjParams = null;
+            ParamsList m_List = GetParamsList(m_ParamsString);
+            m_InParams = Evaluate(m_List);
+            m_OutParams = (string[])m_List.OutParamsList.ToArray(typeof(string));
+            m_ObjParams = (string[])m_List.ObjParamsList.ToArray(typeof(string));
         }
 
         /// <summary>
@@ -131,8 +212,8 @@ namespace SolsaRen
         /// <param name="m_OutParams">返回输出值列表</param>
         public void Analyze(string m_ParamsString, out Variable[] m_InParams, out string[] m_OutParams)
         {
-            m_InParams = null;
-            m_OutParams = null;
+            string[] m_ObjParams;
+            Analyze(m_ParamsString, out m_InParams, out m_OutParams, out m_ObjParams);
         }
 
         /// <summary>
@@ -142,7 +223,7 @@ namespace SolsaRen
         /// </summary>
         public void visitExpAssign(ExpAssign exp)
         {
-
+            storeVariable(exp.Name, Evaluate(exp.Exp));
         }
 
         /// <summary>
@@ -150,6 +231,8 @@ namespace SolsaRen
         /// </summary>
         public void storeVariable(string name, Variable val)
         {
+            lm_Vars[name] = val;
+            m_Result = val;
         }
 
         /// <summary>
@@ -157,42 +240,58 @@ namespace SolsaRen
         /// </summary>
         public Variable getVariable(string name)
         {
-            return null;
+            if (lm_Vars.ContainsKey(name))
+                return lm_Vars[name];
+            if (Input != null && Input.ContainsKey(name))
+                return (Variable)GetValue(Input[name]);
+            throw new NoVariableException { VariableName = name };
         }
 
         public void visitExpBinary(ExpBinary exp)
         {
-
+            Variable m_Left = Evaluate(exp.Left);
+            Variable m_Right = Evaluate(exp.Right);
+            // 整数与小数运算时按小数计算
+            if (m_Left is VarInt && m_Right is VarDouble)
+                m_Left = new VarDouble(m_Left.toDouble());
+            else if (m_Left is VarDouble && m_Right is VarInt)
+                m_Right = new VarDouble(m_Right.toDouble());
+            m_Result = m_Left.binaryOperation(exp.Operator, m_Right);
+            if (m_Result == null)
+                throw new InterpreterException("不能计算 " + m_Left.Type + " " + exp.Operator + " " + m_Right.Type);
         }
 
         public void visitExpUnary(ExpUnary exp)
         {
-
+            Variable m_Value = Evaluate(exp.Exp);
+            m_Result = m_Value.unaryOperation(exp.Operator);
+            if (m_Result == null)
+                throw new InterpreterException("不能计算 " + exp.Operator + " " + m_Value.Type);
         }
 
         public void visitExpVar(ExpVar exp)
         {
-
+            m_Result = getVariable(exp.Name);
         }
 
         public void visitExpLiteralDouble(ExpLiteralDouble exp)
         {
-
+            m_Result = new VarDouble(exp.Value);
         }
 
         public void visitExpLiteralBool(ExpLiteralBool exp)
         {
-
+            m_Result = new VarBool(exp.Value);
         }
 
         public void visitExpLiteralString(ExpLiteralString exp)
         {
-
+            m_Result = new VarString(exp.Value);
         }
 
         public void visitExpLiteralInt(ExpLiteralInt exp)
         {
-
+            m_Result = new VarInt(exp.Value);
         }
 
     }

@@ -10,6 +10,7 @@
  */
 using System;
 using System.Collections.Generic;
+using Calc.Interpreter;
 using Calc.Interpreter.Var;
 using CrazyRobotTools;
 using System.Diagnostics;
@@ -566,6 +567,42 @@ namespace SolsaRen
         }
 
         /// <summary>
+        /// 运行模块:按Variables计算Expression中的参数,通知启动,遇到断点时暂停,然后Check和Process
+        /// </summary>
+        /// <returns>是否运行成功</returns>
+        public bool Run()
+        {
+            try
+            {
+                AnalyzeParams m_Analyze = new AnalyzeParams { Input = this.Variables };
+                m_Analyze.Analyze(this.Expression, out ParamValues, out OutParamNames, out ObjectParams);
+            }
+            catch (NoVariableException er)
+            {
+                this.WriteError("第" + PluginAtLine + "行参数错误", "没有定义的变量 " + er.VariableName);
+                return false;
+            }
+            catch (Exception er)
+            {
+                this.WriteError("第" + PluginAtLine + "行参数错误", er.Message);
+                return false;
+            }
+            IAmStartFun(this);
+            if (HasBreakPoint && IAmBreakPoint != null)
+            {
+                bool m_Continue = true;
+                using (EventWaitHandle m_WaitHandle = new ManualResetEvent(false))
+                {
+                    IAmBreakPoint("第" + PluginAtLine + "行断点: " + PluginName + "(" + Expression + ");", m_WaitHandle, ref m_Continue);
+                    m_WaitHandle.WaitOne();
+                }
+                if (!m_Continue)
+                    return false;
+            }
+            return Check() && Process();
+        }
+
+        /// <summary>
         /// 接收上一个模块的输入
         /// </summary>
         /// <param name="_PreviousCRPlugin">上一个模块</param>
@@ -674,6 +711,8 @@ namespace SolsaRen
         /// <param name="messageQueueObject"></param>
         protected void SaveMessageQueueObjectInPlugin(MessageQueueObject messageQueueObject)
         {
+            if (SaveMessageQueueObject != null)
+                SaveMessageQueueObject(messageQueueObject);
         }
 
 
@@ -745,14 +784,32 @@ namespace SolsaRen
 
         protected void AddProcess(Process process)
         {
+            m_Processes.Add(process);
         }
 
         public void ShowAllProcesses()
         {
+            ShowProcesses(WindowApi.SW_SHOW);
         }
 
         public void HideAllProcesses()
         {
+            ShowProcesses(WindowApi.SW_HIDE);
+        }
+
+        /// <summary>
+        /// 对每个仍在运行的进程的主窗口执行ShowWindow
+        /// </summary>
+        private void ShowProcesses(uint nCmdShow)
+        {
+            foreach (Process m_Process in m_Processes)
+            {
+                if (m_Process.HasExited)
+                    continue;
+                IntPtr m_Handle = new MainWindowFinder().FindMainWindow(m_Process.Id);
+                if (m_Handle != IntPtr.Zero)
+                    WindowApi.ShowWindow(m_Handle, nCmdShow);
+            }
         }
         #endregion
 

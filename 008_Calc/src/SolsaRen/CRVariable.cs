@@ -66,6 +66,7 @@ namespace SolsaRen
             }
             set
             {
+                base[m_name] = value;
             }
         }
     }

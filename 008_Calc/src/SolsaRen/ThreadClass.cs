@@ -22,11 +22,16 @@ namespace SolsaRen
         /// </summary>
         public CRVariable Variables;
 
+        /// <summary>
+        /// Run1运行的模块
+        /// </summary>
+        public CRPlugin FirstCRPlugin;
+
         private ThreadOutputWithVariablesDelegate m_Output;
         public event ThreadOutputWithVariablesDelegate Output
         {
-            add { }
-            remove { }
+            add { m_Output += value; }
+            remove { m_Output -= value; }
         }
 
         /// <summary>
@@ -35,7 +40,8 @@ namespace SolsaRen
         /// <param name="state"></param>
         public object Run(object state)
         {
-            return null;
+            Run2(state);
+            return Variables;
         }
         /// <summary>
         /// 带状态值调用
@@ -43,7 +49,13 @@ namespace SolsaRen
         /// <param name="state"></param>
         public void Run2(object state)
         {
-
+            if (Variables == null)
+                Variables = new CRVariable();
+            CRPlugin m_Plugin = (CRPlugin)state;
+            m_Plugin.Input(null, Variables);
+            m_Plugin.Run();
+            if (m_Output != null)
+                m_Output(Variables);
         }
 
         /// <summary>
@@ -51,6 +63,7 @@ namespace SolsaRen
         /// </summary>
         public void Run1()
         {
+            Run2(FirstCRPlugin);
         }
     }
 }
