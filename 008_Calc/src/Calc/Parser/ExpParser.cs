@@ -39,85 +39,41 @@ namespace Calc.Parser
             if (name != null && Accept("=") && !Peek("="))
                 return new ExpAssign(name, ParseAssign());
             m_Pos = start;
-            return ParseOr();
+            return ParseBinary(0);
         }
 
-        private Exp ParseOr()
+        /// <summary>
+        /// 二元运算符,按优先级从低到高分层
+        /// </summary>
+        private static readonly string[][] BinaryTokens =
         {
-            Exp left = ParseAnd();
-            while (Accept("||"))
-                left = new ExpBinary(ExpBinaryOperator.OR, left, ParseAnd());
+            new[] { "||" }, new[] { "&&" }, new[] { "==", "!=" }, new[] { "<=", ">=", "<", ">" }, new[] { "+", "-" }, new[] { "*", "/", "%" }
+        };
+
+        private static readonly ExpBinaryOperator[][] BinaryOperators =
+        {
+            new[] { ExpBinaryOperator.OR }, new[] { ExpBinaryOperator.AND }, new[] { ExpBinaryOperator.EQUAL, ExpBinaryOperator.NOTEQUAL },
+            new[] { ExpBinaryOperator.LTE, ExpBinaryOperator.GTE, ExpBinaryOperator.LT, ExpBinaryOperator.GT },
+            new[] { ExpBinaryOperator.PLUS, ExpBinaryOperator.MINUS }, new[] { ExpBinaryOperator.TIMES, ExpBinaryOperator.DIV, ExpBinaryOperator.MOD }
+        };
+
+        /// <summary>
+        /// 解析一层左结合的二元运算
+        /// </summary>
+        private Exp ParseBinary(int level)
+        {
+            if (level == BinaryTokens.Length)
+                return ParseUnary();
+            Exp left = ParseBinary(level + 1);
+            for (int i = 0; i < BinaryTokens[level].Length; i++)
+            {
+                if (Accept(BinaryTokens[level][i]))
+                {
+                    left = new ExpBinary(BinaryOperators[level][i], left, ParseBinary(level + 1));
+                    i = -1;
+                }
+            }
             return left;
-        }
-
-        private Exp ParseAnd()
-        {
-            Exp left = ParseEquality();
-            while (Accept("&&"))
-                left = new ExpBinary(ExpBinaryOperator.AND, left, ParseEquality());
-            return left;
-        }
-
-        private Exp ParseEquality()
-        {
-            Exp left = ParseRelation();
-            while (true)
-            {
-                if (Accept("=="))
-                    left = new ExpBinary(ExpBinaryOperator.EQUAL, left, ParseRelation());
-                else if (Accept("!="))
-                    left = new ExpBinary(ExpBinaryOperator.NOTEQUAL, left, ParseRelation());
-                else
-                    return left;
-            }
-        }
-
-        private Exp ParseRelation()
-        {
-            Exp left = ParseAdditive();
-            while (true)
-            {
-                if (Accept("<="))
-                    left = new ExpBinary(ExpBinaryOperator.LTE, left, ParseAdditive());
-                else if (Accept(">="))
-                    left = new ExpBinary(ExpBinaryOperator.GTE, left, ParseAdditive());
-                else if (Accept("<"))
-                    left = new ExpBinary(ExpBinaryOperator.LT, left, ParseAdditive());
-                else if (Accept(">"))
-                    left = new ExpBinary(ExpBinaryOperator.GT, left, ParseAdditive());
-                else
-                    return left;
-            }
-        }
-
-        private Exp ParseAdditive()
-        {
-            Exp left = ParseMultiplicative();
-            while (true)
-            {
-                if (Accept("+"))
-                    left = new ExpBinary(ExpBinaryOperator.PLUS, left, ParseMultiplicative());
-                else if (Accept("-"))
-                    left = new ExpBinary(ExpBinaryOperator.MINUS, left, ParseMultiplicative());
-                else
-                    return left;
-            }
-        }
-
-        private Exp ParseMultiplicative()
-        {
-            Exp left = ParseUnary();
-            while (true)
-            {
-                if (Accept("*"))
-                    left = new ExpBinary(ExpBinaryOperator.TIMES, left, ParseUnary());
-                else if (Accept("/"))
-                    left = new ExpBinary(ExpBinaryOperator.DIV, left, ParseUnary());
-                else if (Accept("%"))
-                    left = new ExpBinary(ExpBinaryOperator.MOD, left, ParseUnary());
-                else
-                    return left;
-            }
         }
 
         private Exp ParseUnary()
