@@ -100,7 +100,7 @@ namespace Tests
         [Fact]
         public void F10_Command()
         {
-            var v = Run("Command(\"/bin/echo\", \"hello world\", 0, out o);\nCommand(\"/bin/ls\", \"/nonexistent\", 0, 4, out o2, out e);");
+            var v = Run("Command(\"/bin/echo\", \"hello world\", 0, out o);\nCommand(\"/bin/ls\", \"/nonexistent\", 0, out o2, out e);");
             Assert.Equal("hello world", v["o"]);
             Assert.Contains("nonexistent", (string)v["e"]);
         }

@@ -1,5 +1,4 @@
 using SolsaRen;
-using NChardet;
 using System.Drawing.Imaging;
 
 namespace CR_Plugin

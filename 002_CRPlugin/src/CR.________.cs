@@ -82,7 +82,7 @@ namespace CR_Plugin
 				{
 					
 					if (s_pager > 1) {
-						rank = s_pager * 10 - 10 + 1;
+						rank = s_pager * 10 - 10;
 					}
 					
 					// Page 1 uses the full results page. Later pages use the ajax endpoint with

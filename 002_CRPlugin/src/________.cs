@@ -42,11 +42,24 @@ namespace CR_Plugin
             
         }
         /// <summary>
-        /// These fields are declared as object, so whatever the host stores in them is held without
-        /// type checks.
+        /// These fields are declared dynamic: Process does arithmetic and string calls on them, and
+        /// the regex groups are written into them by name.
         /// </summary>
-        public object keyword, check_url, no_message, first_rank, all_rank, check_rank, checkrow, rank, UserAgent, rank_regexp, keyword_en, rn, pagesize, s_pager, so_url, so_reff, so_html, status, cookies, jump_url, realurl, pagetitle, readurl_exp, pageurl;
+        public dynamic keyword, check_url, no_message, first_rank, all_rank, check_rank, checkrow, rank, UserAgent, rank_regexp, keyword_en, rn, pagesize, s_pager, so_url, so_reff, so_html, status, cookies, jump_url, realurl, pagetitle, readurl_exp, pageurl;
             
+        public override bool Check()
+        {
+            return true;
+        }
+
+        public override string ShowConfigDialog(string[] InputElement, string m_CommandLine)
+        {
+            return null;
+        }
+
+        public override void StopChild()
+        {
+        }
     }
 
 
