@@ -9,26 +9,25 @@ namespace CR_Plugin
     public partial class META信息获取 : CRPlugin
     {
         /// <summary>
-        /// Every field is typed Object, so any code reading them has to convert the value to the
-        /// type it needs.
+        /// Every field is dynamic, so code reading them uses the value as its run-time type.
         /// </summary>
-        public Object check_url;
-        public Object UserAgent;
-        public Object no_message;
-        public Object title;
-        public Object keywords;
-        public Object Description;
-        public Object charset;
-        public Object ischeck;
-        public Object isok;
-        public Object check_html;
-        public Object cookies;
-        public Object charset_exp;
-        public Object title_exp;
-        public Object meta_info_exp;
-        public Object meta_info;
-        public Object meta_info_tolower;
-        public Object keywords_exp;
+        public dynamic check_url;
+        public dynamic UserAgent;
+        public dynamic no_message;
+        public dynamic title;
+        public dynamic keywords;
+        public dynamic Description;
+        public dynamic charset;
+        public dynamic ischeck;
+        public dynamic isok;
+        public dynamic check_html;
+        public dynamic cookies;
+        public dynamic charset_exp;
+        public dynamic title_exp;
+        public dynamic meta_info_exp;
+        public dynamic meta_info;
+        public dynamic meta_info_tolower;
+        public dynamic keywords_exp;
 
         public override string GetHelp
         {
@@ -48,6 +47,17 @@ namespace CR_Plugin
         public override string Intro
         {
             get { return "获取网站的META信息,title、keywords、Description"; }
+        }
+        public override bool Check()
+        {
+            return true;
+        }
+        public override string ShowConfigDialog(string[] InputElement, string m_CommandLine)
+        {
+            return null;
+        }
+        public override void StopChild()
+        {
         }
     }
 }

@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
 using SolsaRen;
-using UsedForm;
 using System.Net;
 namespace CR_Plugin
 {

@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using SolsaRen;
 using CrazyRobotTools;
-using NChardet;
 using System.Text;
 using System.Net;
 using System.Web;

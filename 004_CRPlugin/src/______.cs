@@ -9,9 +9,7 @@ using System.IO;
 using System.Data.OleDb;
 using CrazyRobotTools;
 using System.Web;
-using Newtonsoft.Json.Linq;
 using System.Security.Cryptography;
-using Newtonsoft.Json;
 namespace CR_Plugin
 {
     /// <summary>域名到期查询插件：抓取指定域名的年龄、状态、创建时间、到期时间、删除时间及删除倒计时。</summary>

@@ -495,7 +495,7 @@ namespace CR_Plugin
 							}
 							index = 0;
 							//while循环
-							while((dynamic)index<domain_list_length)
+							while((dynamic)index<(dynamic)domain_list_length)
 							{
 								try
 								{

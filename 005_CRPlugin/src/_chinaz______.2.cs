@@ -170,7 +170,7 @@ namespace CR_Plugin
                         // The status, the final location and the stream come back through out
                         // parameters. The status string decides further down whether the page gets
                         // parsed at all.
-                        chinaz_url_result = Net.ReadHtmlFromURL(chinaz_url_address, Timeout, cookieContainer, Encode, AllowAutoRedirect, ContentType, Referer, UserAgent, KeepAlive, out chinaz_url_responseStatus, out chinaz_url_responseInfo, out chinaz_url_LocationUrl, Proxy, ResultReplace, ProxyIP, ProxyPort, RequestHeaderItem, cookiese, no_redirect, 模拟浏览器输出, requestHeader, out chinaz_url_is_again_download, out chinaz_url_stream);
+                        chinaz_url_result = Net.ReadHtmlFromURL(chinaz_url_address, Timeout, cookieContainer, Encode, AllowAutoRedirect, ContentType, Referer, UserAgent, KeepAlive, out chinaz_url_responseStatus, out chinaz_url_responseInfo, out chinaz_url_LocationUrl, Proxy, ResultReplace, ProxyIP, ProxyPort, RequestHeaderItem, cookiese, no_redirect, 模拟浏览器输出, false, requestHeader, out chinaz_url_is_again_download, out chinaz_url_stream);
                         break;
                     }
                     catch (WebException ex)
@@ -525,7 +525,7 @@ namespace CR_Plugin
                             {
                                 // The request setup mirrors the first one. It has a single attempt
                                 // and writes the container and the page back afterwards.
-                                chinaz360rank_url_result = Net.ReadHtmlFromURL(chinaz360rank_url_address, Timeout360, cookieContainer360, Encode360, AllowAutoRedirect360, ContentType360, Referer360, UserAgent360, KeepAlive360, out chinaz360rank_url_responseStatus, out chinaz360rank_url_responseInfo, out chinaz360rank_url_LocationUrl, Proxy360, ResultReplace360, ProxyIP360, ProxyPort360, RequestHeaderItem360, cookiese360, no_redirect360, 模拟浏览器输出360, requestHeader360, out chinaz360rank_url_is_again_download, out chinaz360rank_url_stream);
+                                chinaz360rank_url_result = Net.ReadHtmlFromURL(chinaz360rank_url_address, Timeout360, cookieContainer360, Encode360, AllowAutoRedirect360, ContentType360, Referer360, UserAgent360, KeepAlive360, out chinaz360rank_url_responseStatus, out chinaz360rank_url_responseInfo, out chinaz360rank_url_LocationUrl, Proxy360, ResultReplace360, ProxyIP360, ProxyPort360, RequestHeaderItem360, cookiese360, no_redirect360, 模拟浏览器输出360, false, requestHeader360, out chinaz360rank_url_is_again_download, out chinaz360rank_url_stream);
                                 break;
                             }
                             catch (WebException ex)
@@ -922,7 +922,7 @@ namespace CR_Plugin
                                 external_link_url_i++;
                                 try
                                 {
-                                    external_link_url_result = Net.ReadHtmlFromURL(external_link_url_address, Timeout_ext, cookieContainer_ext, Encode_ext, AllowAutoRedirect_ext, ContentType_ext, Referer_ext, UserAgent_ext, KeepAlive_ext, out external_link_url_responseStatus, out external_link_url_responseInfo, out external_link_url_LocationUrl, Proxy_ext, ResultReplace_ext, ProxyIP_ext, ProxyPort_ext, RequestHeaderItem_ext, cookiese_ext, no_redirect_ext, 模拟浏览器输出_ext, requestHeader_ext, out external_link_url_is_again_download, out external_link_url_stream);
+                                    external_link_url_result = Net.ReadHtmlFromURL(external_link_url_address, Timeout_ext, cookieContainer_ext, Encode_ext, AllowAutoRedirect_ext, ContentType_ext, Referer_ext, UserAgent_ext, KeepAlive_ext, out external_link_url_responseStatus, out external_link_url_responseInfo, out external_link_url_LocationUrl, Proxy_ext, ResultReplace_ext, ProxyIP_ext, ProxyPort_ext, RequestHeaderItem_ext, cookiese_ext, no_redirect_ext, 模拟浏览器输出_ext, false, requestHeader_ext, out external_link_url_is_again_download, out external_link_url_stream);
                                     break;
                                 }
                                 catch (WebException ex)
@@ -1116,6 +1116,17 @@ namespace CR_Plugin
                 base.WriteError("从chinaz获取权重信息发生错误",ex.Message);
                 return false;
             }
+        }
+        public override bool Check()
+        {
+            return true;
+        }
+        public override string ShowConfigDialog(string[] InputElement, string m_CommandLine)
+        {
+            return null;
+        }
+        public override void StopChild()
+        {
         }
         
     }

@@ -1,10 +1,7 @@
 using SolsaRen;
-using CrazyRobot;
 using System.Xml.XPath;
 using System.Web;
 using System.Security.Cryptography.X509Certificates;
-using InternetReadLine;
-using CrazyRobot.Utils;
 
 namespace CR_Plugin
 {
