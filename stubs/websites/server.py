@@ -28,12 +28,13 @@ def _openssl(*args):
 
 
 def ensure_ca():
-    """Makes the CA and the one key that all host certificates share, unless they exist."""
+    """Makes the CA and the one key that all host certificates share, unless they exist. Each CA
+    has a name of its own, so a trust store that holds an older one still takes the new one."""
     os.makedirs(CA_DIR, exist_ok=True)
     ca_key, ca_pem, leaf_key = (os.path.join(CA_DIR, n) for n in ('ca.key', 'ca.pem', 'leaf.key'))
     if not os.path.exists(ca_pem):
         _openssl('req', '-x509', '-newkey', 'rsa:2048', '-nodes', '-keyout', ca_key, '-out', ca_pem,
-                 '-days', '3650', '-subj', '/CN=CR websites stand-in CA',
+                 '-days', '3650', '-subj', '/CN=CR websites stand-in CA ' + os.urandom(4).hex(),
                  '-addext', 'basicConstraints=critical,CA:TRUE', '-addext', 'keyUsage=critical,keyCertSign,cRLSign')
     if not os.path.exists(leaf_key):
         _openssl('genrsa', '-out', leaf_key, '2048')
