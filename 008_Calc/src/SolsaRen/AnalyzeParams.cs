@@ -89,6 +89,8 @@ namespace SolsaRen
             ParamsList m_List = new ParamsList { InParamsList = new ArrayList(), OutParamsList = new ArrayList(), ObjParamsList = new ArrayList() };
             int m_Depth = 0, m_Start = 0;
             bool m_InString = false;
+            if (m_ParamsString.Trim().Length == 0)
+                return m_List;
             for (int i = 0; i <= m_ParamsString.Length; i++)
             {
                 char c = i < m_ParamsString.Length ? m_ParamsString[i] : ',';
@@ -102,11 +104,7 @@ namespace SolsaRen
                 {
                     string m_Param = m_ParamsString.Substring(m_Start, i - m_Start).Trim();
                     m_Start = i + 1;
-                    if (m_Param.Length == 0 && i == m_ParamsString.Length && m_List.InParamsList.Count + m_List.OutParamsList.Count + m_List.ObjParamsList.Count == 0)
-                        break;
-                    if (m_Param.StartsWith("out "))
-                        m_List.OutParamsList.Add(m_Param.Substring(4).Trim());
-                    else if (m_Param.StartsWith("输出到 "))
+                    if (m_Param.StartsWith("out ") || m_Param.StartsWith("输出到 "))
                         m_List.OutParamsList.Add(m_Param.Substring(4).Trim());
                     else if (m_Param.StartsWith("obj "))
                         m_List.ObjParamsList.Add(m_Param.Substring(4).Trim());
