@@ -354,7 +354,7 @@ namespace CR_Plugin
 							if ("De".ToString().ToLower() == "en")
 								jump_url	=	HttpUtility.HtmlEncode(jump_url.ToString()).Replace(" ","&nbsp;").Replace(">","&lt;").Replace("<","&gt;").Replace("\"","&quot;");
 							else
-								jump_url 	=	HttpUtility.HtmlDecode(jump_url.ToString()).Replace("&nbsp;", " ").Replace("&lt;", ">").Replace("&gt;", "<").Replace("&quot;", "\"");
+								jump_url 	=	HttpUtility.HtmlDecode(jump_url.ToString()).Replace("&nbsp;", " ").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"");
 							Encoding encode;
 							if (urlCharsetMode >= 3) encode = Encoding.GetEncoding(urlCharset.ToString()); else encode = Encoding.UTF8;
 							//将错版页面修复成真实地址
