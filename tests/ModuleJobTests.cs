@@ -23,7 +23,13 @@ namespace Tests
         private static string P(string name) { Directory.CreateDirectory(Dir); return Path.Combine(Dir, name); }
 
         [Fact]
-        public void D1_GetDateTime() => Assert.Matches(@"^\d{4}年\d\d月\d\d日\d\d点\d\d分\d\d秒$", (string)Run("GetDateTime(out t);")["t"]);
+        public void D1_GetDateTime()
+        {
+            int before = DateTime.Now.Hour;
+            string t = (string)Run("GetDateTime(out t);")["t"];
+            Assert.Matches(@"^\d{4}年\d\d月\d\d日\d\d点\d\d分\d\d秒$", t);
+            Assert.Contains(int.Parse(t.Substring(11, 2)), new[] { before, DateTime.Now.Hour });
+        }
 
         [Fact]
         public void D2_D3_StampRoundTrip()
@@ -100,8 +106,9 @@ namespace Tests
         [Fact]
         public void F10_Command()
         {
-            var v = Run("Command(\"/bin/echo\", \"hello world\", 0, out o);\nCommand(\"/bin/ls\", \"/nonexistent\", 0, out o2, out e);");
-            Assert.Equal("hello world", v["o"]);
+            var v = Run("Command(\"/bin/echo\", \"hello world\", 0, out o);\nCommand(\"/bin/ls\", \"/nonexistent\", 0, out o2, out e);\n" +
+                "Command(\"/bin/echo\", \"no wait\", out o3);\nCommand(\"/bin/echo\", \"timed\", 5000, out o4);");
+            Assert.Equal(new object[] { "hello world", "no wait", "timed" }, new[] { v["o"], v["o3"], v["o4"] });
             Assert.Contains("nonexistent", (string)v["e"]);
         }
 

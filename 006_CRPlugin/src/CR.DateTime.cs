@@ -30,9 +30,8 @@ namespace CR_Plugin
         {
             try
             {
-                // "hh" is the 12-hour clock and no AM/PM marker is written, so 9 AM and 9 PM
-                // produce the same text.
-                Variables[OutParamNames[0]] = System.DateTime.Now.ToString("yyyy年MM月dd日hh点mm分ss秒");
+                // "HH" is the 24-hour clock, so 9 AM and 9 PM give 09点 and 21点.
+                Variables[OutParamNames[0]] = System.DateTime.Now.ToString("yyyy年MM月dd日HH点mm分ss秒");
                 this.FirstOutput();
                 return true;
             }

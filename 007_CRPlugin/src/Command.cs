@@ -168,9 +168,9 @@ namespace CR_Plugin
                     // A priority failure is reported but does not stop the command.
                     WriteError("执行命令出错", ex.Message);
                 }
-                // Output is read only when a wait time is given; with fewer parameters the
-                // redirected output is never read or stored.
-                if (ParamValues.Length > 2)
+                // Output is read when a wait time is given or an out parameter is; without a wait
+                // time the out parameters wait for the process to end.
+                if (ParamValues.Length > 2 || OutParamNames.Length != 0)
                 {
                     if (OutParamNames.Length != 0)
                     {
@@ -184,7 +184,7 @@ namespace CR_Plugin
                     }
                     // 0 waits without limit, -1 does not wait, any other value waits up to that
                     // many milliseconds.
-                    int waittime = Convert.ToInt32(ParamValues[2]);
+                    int waittime = ParamValues.Length > 2 ? Convert.ToInt32(ParamValues[2]) : 0;
                     //0代表永远等待
                     if (waittime == 0)
                     {
@@ -198,7 +198,9 @@ namespace CR_Plugin
                     //其他代表等待
                     else
                     {
-                        Pro.WaitForExit(waittime);
+                        // Once the process has exited, WaitForExit() also waits for the last
+                        // redirected lines to reach the handlers.
+                        if (Pro.WaitForExit(waittime)) Pro.WaitForExit();
                         // After a timed wait the process tree is always killed, whether or not it
                         // already exited.
                         FindAndKillPro(Pro.Id);
@@ -255,8 +257,8 @@ namespace CR_Plugin
             // Null marks the end of the stream; empty lines are skipped as well.
             if (!string.IsNullOrEmpty(e.Data))
             {
-                // The handlers run on pool threads, and output that arrives after the wait can be
-                // lost from the result.
+                // The handlers run on pool threads; output that arrives after a timed wait has
+                // ended with the process still running is not in the result.
                 m_OutputInfo += e.Data;
             }
         }
@@ -359,11 +361,11 @@ namespace CR_Plugin
             catch (ManagementException)
             {
                 // -1 never matches a real pid, so a process that disappears is skipped.
+                mo.Dispose();
                 return -1;
             }
 
             Int32 psid = Convert.ToInt32(mo["ParentProcessId"], CultureInfo.InvariantCulture);
-            // The object is not disposed when Get throws.
             mo.Dispose();
             return (psid);
         }

@@ -55,13 +55,21 @@ namespace CR_Plugin
         {
             // A relative path resolves against CRPath; an invalid path gives false and does not
             // throw.
-            if (Directory.Exists(Path.Combine(CRPath, ParamValues[0].toString())))
+            try
             {
-                // The output always receives a bool.
-                Variables[OutParamNames[0]] = true;
+                if (Directory.Exists(Path.Combine(CRPath, ParamValues[0].toString())))
+                {
+                    // The output always receives a bool.
+                    Variables[OutParamNames[0]] = true;
+                }
+                else
+                {
+                    Variables[OutParamNames[0]] = false;
+                }
             }
-            else
+            catch (System.ArgumentException)
             {
+                // Path.Combine rejects characters that no path may hold.
                 Variables[OutParamNames[0]] = false;
             }
             // The command never reports failure.

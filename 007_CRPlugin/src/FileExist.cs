@@ -54,12 +54,20 @@ namespace CR_Plugin
         protected override bool Process()
         {
             // A relative path resolves against CRPath; invalid paths and directories give false.
-            if (File.Exists(Path.Combine(CRPath, ParamValues[0].toString())))
+            try
             {
-                Variables[OutParamNames[0]] = true;
+                if (File.Exists(Path.Combine(CRPath, ParamValues[0].toString())))
+                {
+                    Variables[OutParamNames[0]] = true;
+                }
+                else
+                {
+                    Variables[OutParamNames[0]] = false;
+                }
             }
-            else
+            catch (System.ArgumentException)
             {
+                // Path.Combine rejects characters that no path may hold.
                 Variables[OutParamNames[0]] = false;
             }
             // The command never reports failure; the bool output carries the result.

@@ -55,6 +55,7 @@ namespace CR_Plugin
         /// <returns>是否处理成功</returns>
         protected override bool Process()
         {
+            FileStream filestream = null;
             try
             {
                 // A relative target path resolves against CRPath.
@@ -69,7 +70,6 @@ namespace CR_Plugin
                     // stream that cannot seek throws here.
                     jstemp.Seek(0, SeekOrigin.Begin);
 
-                    FileStream filestream;
                     // Without a second parameter, or when it is false, the file is truncated or
                     // created.
                     if (ParamValues.Length == 1 || !ParamValues[1].toBoolean())
@@ -118,8 +118,8 @@ namespace CR_Plugin
             }
             catch (Exception ex)
             {
-                // If an exception occurs after opening, the file stream stays open until it is
-                // collected.
+                // If an exception occurs after opening, the file stream is closed here.
+                if (filestream != null) filestream.Close();
                 WriteError("写入二进制文件内容出错", ex.Message);
                 return false;
             }
