@@ -32,6 +32,15 @@ namespace Tests
             Assert.Equal(8.0, new VarDouble(2).binaryOperation(ExpBinaryOperator.EXP, new VarDouble(3)).toDouble());
             Assert.True(new VarDouble(2.5).binaryOperation(ExpBinaryOperator.GTE, new VarDouble(2.5)).toBoolean());
             Assert.False(new VarBool(true).binaryOperation(ExpBinaryOperator.AND, new VarBool(false)).toBoolean());
+            Assert.Equal(3.0, Calc("2.0 + true").toDouble());
+        }
+
+        [Fact]
+        public void VarBoolAndVarDoubleEqualAnInstanceOfTheSameValue()
+        {
+            Assert.True(((object)new VarBool(true)).Equals(new VarBool(true)));
+            Assert.True(((object)new VarDouble(2.5)).Equals(new VarDouble(2.5)));
+            Assert.False(((object)new VarDouble(2.5)).Equals(new VarDouble(3)));
         }
 
         [Fact]
@@ -195,6 +204,39 @@ namespace Tests
             Assert.Equal(new[] { "FileExist" }, allowed.Values.SelectMany(g => g.Values).Select(p => p.PluginName));
             Assert.Empty(PluginsMan.GetCRPluginList(ScriptHost.PluginsDir, new Dictionary<string, string> { { "FileExist", Guid.NewGuid().ToString() } }));
             Assert.True(all.Count() > 20);
+        }
+
+        [Fact]
+        public void PluginsManSkipsADllThatIsNotAnAssembly()
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "crnative-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir, "CR1PluginsLibraryDir"));
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(dir, "native.dll"), new byte[] { 0x4d, 0x5a, 0, 0 });
+            System.IO.File.Copy(System.IO.Path.Combine(ScriptHost.PluginsDir, "CR1PluginsLibraryDir", "007_CRPlugin.dll"), System.IO.Path.Combine(dir, "z.dll"));
+            Assert.Contains(PluginsMan.GetCRPluginList(dir).Values.SelectMany(g => g.Values), p => p.PluginName == "FileExist");
+        }
+
+        private class TwoOutputs : CRPlugin
+        {
+            public override string ExpressionReg => "";
+            public override string GetHelp => "";
+            public override string PluginName => "TwoOutputs";
+            public override string Intro => "";
+            public override bool Check() => true;
+            public override string ShowConfigDialog(string[] InputElement, string m_CommandLine) => null;
+            public override void StopChild() { }
+            protected override bool Process() { SecondOutput(); return true; }
+        }
+
+        [Fact]
+        public void SecondOutputGoesToOutput2()
+        {
+            var plugin = new TwoOutputs { Variables = new CRVariable() };
+            string reached = "";
+            plugin.Output += v => reached += "1";
+            plugin.Output2 += v => reached += "2";
+            Assert.True(plugin.Run());
+            Assert.Equal("2", reached);
         }
     }
 }

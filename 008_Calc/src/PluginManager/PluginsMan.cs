@@ -71,9 +71,11 @@ namespace PluginManager
             if (m_FileName.ToLower().EndsWith(".dll") == false)
                 return;
 
-            // LoadFile loads by exact path, and a DLL that is not a .NET assembly throws
-            // BadImageFormatException, which propagates out of GetCRPluginList and ends the scan.
-            var m_plugin_file = Assembly.LoadFile(m_FileName);
+            // LoadFile loads by exact path. A DLL that is not a .NET assembly throws
+            // BadImageFormatException and is skipped, so the scan goes on with the next file.
+            Assembly m_plugin_file;
+            try { m_plugin_file = Assembly.LoadFile(m_FileName); }
+            catch (BadImageFormatException) { return; }
 
             if ((m_plugin_file.GateCRPlugin("SolsaRen.CRPlugin") == null))
                 return;

@@ -3,7 +3,7 @@
  * that every module derives from. Modules are created by name from a shared list of prototypes.
  * Each one receives its predecessor and variable environment through Input, and a subclass passes
  * that environment on by calling FirstOutput or SecondOutput. These hand it either to a linked
- * output module or to the Output subscribers. Start, stop, text, image, file path and
+ * output module or to the Output (or Output2) subscribers. Start, stop, text, image, file path and
  * run-another-script requests all go through events that are skipped when nobody has subscribed.
  * An error marks the module stopped before its message is written. Static members (temp path,
  * thread pool and the per-class-ID reset events) are shared by every module in the process.
@@ -179,7 +179,7 @@ namespace SolsaRen
         private event OutputWithVariablesDelegate m_OutputDelegate;
         /// <summary>
         /// The explicit add and remove route subscribers into the private m_OutputDelegate field.
-        /// This lets the class invoke that list from FirstOutput and SecondOutput and wipe it in
+        /// This lets the class invoke that list from FirstOutput and wipe it in
         /// ClearOutputDelegate, while outside code can only subscribe or unsubscribe.
         /// </summary>
         public event OutputWithVariablesDelegate Output
@@ -768,13 +768,17 @@ namespace SolsaRen
             // in the process, so modules with the same class ID wait on and signal the same
             // object. The first request creates the event unset, and later requests return that
             // same instance. A null class ID throws ArgumentNullException from the dictionary.
-            if (m_ClassIDResetEvents.ContainsKey(classID))
-                return m_ClassIDResetEvents[classID];
-            else
+            // The lock lets modules on several pool threads ask at the same time.
+            lock (m_ClassIDResetEvents)
             {
-                ManualResetEventSlim m_Slim = new ManualResetEventSlim();
-                m_ClassIDResetEvents.Add(classID, m_Slim);
-                return m_Slim;
+                if (m_ClassIDResetEvents.ContainsKey(classID))
+                    return m_ClassIDResetEvents[classID];
+                else
+                {
+                    ManualResetEventSlim m_Slim = new ManualResetEventSlim();
+                    m_ClassIDResetEvents.Add(classID, m_Slim);
+                    return m_Slim;
+                }
             }
         }
         #endregion
@@ -847,11 +851,11 @@ namespace SolsaRen
         protected void SecondOutput()
         {
             // Makes the same choice as FirstOutput, but with the second-output module. When none
-            // is linked, it falls back to the Output subscribers, the same list FirstOutput uses.
+            // is linked, the environment goes to the Output2 subscribers.
             if (SecondOutputCRPlugin != null)
                 SecondOutputCRPlugin.Input(this.PreviousCRPlugin, this.Variables);
-            else if (m_OutputDelegate != null)
-                m_OutputDelegate(this.Variables);
+            else if (m_Output2Delegate != null)
+                m_Output2Delegate(this.Variables);
         }
 
         /// <summary>
@@ -859,8 +863,8 @@ namespace SolsaRen
         /// </summary>
         public void ClearOutputDelegate()
         {
-            // Drops every Output subscriber at once. Afterwards, FirstOutput and SecondOutput pass
-            // nothing on unless a module is linked; Output2 subscribers are kept.
+            // Drops every Output subscriber at once. Afterwards, FirstOutput passes nothing on
+            // unless a module is linked; Output2 subscribers are kept.
             m_OutputDelegate = null;
         }
 

@@ -69,11 +69,11 @@ namespace Calc.Interpreter.Var
             throw new InterpreterException("Illegal binary operation " + oper + " " + rhs + " for VarBool");
         }
         /// <summary>
-        /// The numeric reads give zero whatever the value, so as the right operand of VarDouble
-        /// arithmetic a VarBool counts as 0: 5.0 Add true gives 5.0.
+        /// The numeric reads give 1 for true and 0 for false, as the IConvertible members do, so
+        /// 5.0 Add true gives 6.0.
         /// </summary>
-        public double toDouble() { return 0.0; }
-        public long toInt() { return 0L; }
+        public double toDouble() { return value ? 1.0 : 0.0; }
+        public long toInt() { return value ? 1L : 0L; }
         public bool toBoolean() { return value; }
         public string toString() { return "" + value; }
         public object toObject() { return value; }
@@ -184,19 +184,18 @@ namespace Calc.Interpreter.Var
         #region IEquatable<VarBool> Members
 
         /// <summary>
-        /// Only a boxed bool can compare equal. It is wrapped in a VarBool and compared by value,
-        /// so a VarBool holding true equals (object)true, and an object of any other type gives
+        /// Only another VarBool can compare equal, by value; an object of any other type gives
         /// false.
         /// </summary>
         public override bool Equals(object obj)
         {
             // 0 :
-            if (obj is bool == false){
+            if (obj is VarBool == false){
                 return false;
             }
 
             // 1 :
-            return Equals(new VarBool((bool) obj));
+            return Equals((VarBool) obj);
         }
 
         /// <summary>

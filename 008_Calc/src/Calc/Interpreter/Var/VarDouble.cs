@@ -217,19 +217,18 @@ namespace Calc.Interpreter.Var
         #region IEquatable<VarDouble> Members
 
         /// <summary>
-        /// Only a boxed double can compare equal. It is wrapped in a VarDouble and compared by
-        /// value.
+        /// Only another VarDouble can compare equal, by value.
         /// </summary>
         public override bool Equals(object obj)
         {
             // 0 :
-            if (obj is double == false)
+            if (obj is VarDouble == false)
             {
                 return false;
             }
 
             // 1 :
-            return Equals(new VarDouble((double) obj));
+            return Equals((VarDouble) obj);
         }
 
         /// <summary>

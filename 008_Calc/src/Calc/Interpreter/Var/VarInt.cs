@@ -299,9 +299,8 @@ namespace Calc.Interpreter.Var
 		/// <seealso cref = "Variable"/>
 		public Object toObject()
 		{ 
-			// The value is boxed as an int, not a long, so callers unboxing the result must unbox
-			// to int.
-			return  (int)val;
+			// The value is boxed as the long it is stored as, so no digits are lost.
+			return  val;
 		}
 
 		//--------------------------------

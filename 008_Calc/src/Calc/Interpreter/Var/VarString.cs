@@ -233,98 +233,98 @@ namespace Calc.Interpreter.Var
 		{
 			// Convert.ToBoolean parses the words True or False in any case, so it differs from
 			// toBoolean: "true" converts here, but "1" throws FormatException.
-			return Convert.ToBoolean(val);
+			return Convert.ToBoolean(val, provider);
 		}
 
 
 		public byte ToByte(IFormatProvider provider)
 		{
-			return Convert.ToByte(val);
+			return Convert.ToByte(val, provider);
 		}
 
 
 		public char ToChar(IFormatProvider provider)
 		{
 			// Convert.ToChar succeeds only for a string of exactly one character.
-			return Convert.ToChar(val);
+			return Convert.ToChar(val, provider);
 		}
 
 
 		public DateTime ToDateTime(IFormatProvider provider)
 		{
-			return Convert.ToDateTime(val);
+			return Convert.ToDateTime(val, provider);
 		}
 
 
 		public decimal ToDecimal(IFormatProvider provider)
 		{
-			return Convert.ToDecimal(val);
+			return Convert.ToDecimal(val, provider);
 		}
 
 
 		public double ToDouble(IFormatProvider provider)
 		{
-			return Convert.ToDouble(val);
+			return Convert.ToDouble(val, provider);
 		}
 
 
 		public short ToInt16(IFormatProvider provider)
 		{
-			return Convert.ToInt16(val);
+			return Convert.ToInt16(val, provider);
 		}
 
 
 		public int ToInt32(IFormatProvider provider)
 		{
-			return Convert.ToInt32(val);
+			return Convert.ToInt32(val, provider);
 		}
 
 
 		public long ToInt64(IFormatProvider provider)
 		{
-			return Convert.ToInt64(val);
+			return Convert.ToInt64(val, provider);
 		}
 
 
 		public sbyte ToSByte(IFormatProvider provider)
 		{
-			return Convert.ToSByte(val);
+			return Convert.ToSByte(val, provider);
 		}
 
 
 		public float ToSingle(IFormatProvider provider)
 		{
-			return Convert.ToSingle(val);
+			return Convert.ToSingle(val, provider);
 		}
 
 
 		public string ToString(IFormatProvider provider)
 		{
-			return Convert.ToString(val);
+			return Convert.ToString(val, provider);
 		}
 		
 		
 		public object ToType(Type conversionType, IFormatProvider provider)
 		{
-			return Convert.ChangeType(val, conversionType);
+			return Convert.ChangeType(val, conversionType, provider);
 		}
 
 
 		public ushort ToUInt16(IFormatProvider provider)
 		{
-			return Convert.ToUInt16(val);
+			return Convert.ToUInt16(val, provider);
 		}
 
 
 		public uint ToUInt32(IFormatProvider provider)
 		{
-			return Convert.ToUInt32(val);
+			return Convert.ToUInt32(val, provider);
 		}
 
 
 		public ulong ToUInt64(IFormatProvider provider)
 		{
-			return Convert.ToUInt64(val);
+			return Convert.ToUInt64(val, provider);
 		}
 
 
