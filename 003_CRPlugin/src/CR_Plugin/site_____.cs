@@ -261,9 +261,8 @@ namespace CR_Plugin
 						stream.Dispose();
 					}
 				}
-				// The count is only parsed when the final attempt returned "OK". After three
-				// failures, ResultCode stays "Error" and so_count is written out unchanged from
-				// any earlier value.
+				// The count is only parsed when the final attempt returned "OK". Any other result
+				// is a failure: nothing is written out and the command reports it.
 				if (ResultCode.ToLower() == "ok")
 				{
 					// This default is also the output when the page has no matching phrase,
@@ -415,6 +414,11 @@ namespace CR_Plugin
 						c_col_count = -1;
 						baiduRegex = null;
 					}
+				}
+				else
+				{
+					WriteError(@"site百度收录量发生错误", ResultCode);
+					return false;
 				}
 				// The value is stored under the first output name given in GetHelp's call form.
 				Variables[OutParamNames[0]] = so_count;
