@@ -13,13 +13,15 @@ namespace Tests
     {
         public Web004to005Tests(WebSites sites) { }
 
-        private static object[] Run(string call, string outs, params string[] domains)
+        private static object[] Run(string call, string outs, params string[] domains) => RunWithNotice("", call, outs, domains);
+
+        private static object[] RunWithNotice(string notice, string call, string outs, params string[] domains)
         {
             string script = string.Concat(domains.Select((d, i) => call + "(\"" + d + "\"," +
                 string.Join(",", outs.Split(',').Select(o => "输出到 " + o + i)) + ");\n"));
             string output;
             CRVariable v = ScriptHost.Run(script, out output);
-            Assert.True(output.Trim().Length == 0, output);
+            Assert.Equal(notice, output.Trim());
             return domains.SelectMany((d, i) => outs.Split(',').Select(o => v[o + i])).ToArray();
         }
 
@@ -75,7 +77,7 @@ namespace Tests
         {
             Assert.Equal(new object[] { "6", "5", "1290", "37", "215", "3", "203.0.113.10", "北京市 电信", "9年6月3天", "2016年05月20日", "2027年05月20日",
                                         "京ICP备16012345号-1", "企业", "示例商城网络科技有限公司", "2019-08-02" }.Concat(Enumerable.Repeat((object)N, 15)),
-                         Run("从chinaz获取权重信息", "a,b,c,d,e,f,g,h,i,j,k,l,m,n,o", "www.example-shop.com", "nosuch-domain.net"));
+                         RunWithNotice("暂时未能从chinaz获取到权重信息,如需反馈,请联系微信号：wx_example,感谢", "从chinaz获取权重信息", "a,b,c,d,e,f,g,h,i,j,k,l,m,n,o", "www.example-shop.com", "nosuch-domain.net"));
         }
     }
 }

@@ -137,6 +137,7 @@ try
             if (errorResponse != null)
             {
                 statusText = errorResponse.StatusCode.ToString();
+                errorResponse.Close();
             }
             else
             {

@@ -230,8 +230,8 @@ namespace CR_Plugin
 				//网址可用时发送查询
 				if((dynamic)isok)
 				{
-					// The domain is sent as given, with no URL encoding.
-					postdata = @"inputurl="+check_domain;
+					// The domain is URL-encoded, so a "&" or "=" in it stays part of the value.
+					postdata = @"inputurl="+HttpUtility.UrlEncode(check_domain.ToString());
 					string readUrl = ((object)check_url).ToString();
 					long retryCount = 3L;
 					long readTimeout = 3000L;

@@ -385,11 +385,9 @@ namespace CR_Plugin
                     // are output as whatever values the fields already held.
                     china_br_360 = "未获取";
                     external_link = "未获取";//外链
-                    // The test is for the empty string only. Any other value takes the else
-                    // branch, including the placeholder set above when nothing matched. A weight
-                    // group that matched an empty value cannot happen here, because the pattern
-                    // requires \d+.
-                    if (chinaz_baidu_rank == "")
+                    // The rank still holds the placeholder set above when the page did not match,
+                    // and then the notice is shown instead of the further requests.
+                    if ((string)chinaz_baidu_rank == "未获取")
                     {
                         WriteLineExternal("暂时未能从chinaz获取到权重信息,如需反馈,请联系微信号：wx_example,感谢");
                     }
