@@ -97,10 +97,9 @@ namespace CR_Plugin
                 System.DateTime dt = System.DateTime.MinValue;
                 // This is built with DateTimeKind.Unspecified, which ToLocalTime treats as UTC.
                 System.DateTime dtDateTimeStar = new System.DateTime(1970, 1, 1);
-                // The epoch is converted to local time before the seconds are added, so the result
-                // is local wall-clock time at the current zone offset. Daylight saving changes
-                // between 1970 and the target date are not reapplied.
-                dt = TimeZone.CurrentTimeZone.ToLocalTime(dtDateTimeStar).AddSeconds(timestamp);
+                // The seconds are added to the UTC epoch and the sum is converted to local time, so
+                // the offset in force on the target date, daylight saving included, applies.
+                dt = TimeZone.CurrentTimeZone.ToLocalTime(dtDateTimeStar.AddSeconds(timestamp));
                 Variables[OutParamNames[0]] = dt.ToString();
                 this.FirstOutput(); 
 	        }
@@ -165,11 +164,10 @@ namespace CR_Plugin
             {
                 System.DateTime dt = Convert.ToDateTime(ParamValues[0]);        
                 System.DateTime Time_start = new System.DateTime(1970, 1, 1);
-                // This shifts the epoch by the current local offset so the subtraction yields
-                // UTC-based seconds for a local input. It mirrors StampToDateTime, so a round trip
-                // through both returns the same stamp.
-                Time_start = TimeZone.CurrentTimeZone.ToLocalTime(Time_start);
-                TimeSpan ts = dt - Time_start;
+                // The local input is converted to UTC with the offset in force on its own date, so
+                // the subtraction yields UTC-based seconds. It mirrors StampToDateTime, so a round
+                // trip through both returns the same stamp.
+                TimeSpan ts = TimeZone.CurrentTimeZone.ToUniversalTime(dt) - Time_start;
                 // The stamp is stored as a double and may carry fractional seconds; seconds before
                 // 1970 come out negative.
                 Variables[OutParamNames[0]] = ts.TotalSeconds;
