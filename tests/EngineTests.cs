@@ -68,6 +68,8 @@ namespace Tests
             Assert.Equal(2.5, Calc("5 / 2.0").toDouble());
             Assert.Equal(1L, Calc("1 + 2 < 4").toInt());
             Assert.True(Calc("!false && true || false").toBoolean());
+            Assert.True(Calc("1 < 2 && !(3 == 4)").toBoolean());
+            Assert.Equal(1.5, Calc("7.5 % 2").toDouble());
             Assert.Equal(@"C:\a""b", Calc(@"""C:\a"" + 名字", new CRVariable { { "名字", "\"b" } }).toString());
             Assert.Equal(12L, Calc("x = 4 * 3").toInt());
         }

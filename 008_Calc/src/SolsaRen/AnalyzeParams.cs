@@ -254,6 +254,9 @@ namespace SolsaRen
                 m_Left = new VarDouble(m_Left.toDouble());
             else if (m_Left is VarDouble && m_Right is VarInt)
                 m_Right = new VarDouble(m_Right.toDouble());
+            // 与、或按真假计算, 比较的结果1和0也可以连起来
+            if (exp.Operator == ExpBinaryOperator.AND || exp.Operator == ExpBinaryOperator.OR)
+                m_Left = new VarBool(m_Left.toBoolean());
             m_Result = m_Left.binaryOperation(exp.Operator, m_Right);
             if (m_Result == null)
                 throw new InterpreterException("不能计算 " + m_Left.Type + " " + exp.Operator + " " + m_Right.Type);
@@ -262,6 +265,8 @@ namespace SolsaRen
         public void visitExpUnary(ExpUnary exp)
         {
             Variable m_Value = Evaluate(exp.Exp);
+            if (exp.Operator == ExpUnaryOperator.NOT)
+                m_Value = new VarBool(m_Value.toBoolean());
             m_Result = m_Value.unaryOperation(exp.Operator);
             if (m_Result == null)
                 throw new InterpreterException("不能计算 " + exp.Operator + " " + m_Value.Type);

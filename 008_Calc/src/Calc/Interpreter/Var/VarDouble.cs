@@ -86,10 +86,9 @@ namespace Calc.Interpreter.Var
                     {
                         throw new InterpreterException("Mod by zero");
                     }
-                    // IEEERemainder rounds the quotient to the nearest whole number, so the result
-                    // can be negative: 5 Mod 3 gives -1 (5 - 2*3), not 2 as with the % operator,
-                    // while 4 Mod 3 gives 1.
-                    return new VarDouble(Math.IEEERemainder(value, q));
+                    // The remainder takes the sign of the left operand: 7.5 Mod 2 gives 1.5 and
+                    // -5 Mod 3 gives -2.
+                    return new VarDouble(value % q);
                 }
                 case ExpBinaryOperator.EXP:
                     // Zero is not checked here: 0 Exp -1 gives infinity, and a negative base with
