@@ -1,4 +1,3 @@
-using System.Net;
 using System.IO;
 using System.Text;
 using ClearHtml;
@@ -61,20 +60,10 @@ namespace Tests
         {
             var v = Run("site百度收录量(\"example-shop.com\",输出到 a);\nsite百度收录量(\"unknown-site.org\",输出到 b);");
             Assert.Equal(new object[] { "12345", 0 }, new[] { v["a"], v["b"] });
-            var closed = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            closed.Start();
-            int port = ((IPEndPoint)closed.LocalEndpoint).Port;
-            closed.Stop();
-            IWebProxy proxy = WebRequest.DefaultWebProxy;
-            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
-            try
-            {
-                string output;
-                v = ScriptHost.Run("site百度收录量(\"example-shop.com\",输出到 c);\nGetFileExt(\"a.txt\", out after);", out output);
-                Assert.Contains("site百度收录量发生错误", output);
-                Assert.False(v.ContainsKey("c") || v.ContainsKey("after"));
-            }
-            finally { WebRequest.DefaultWebProxy = proxy; }
+            string output;
+            v = WebSites.RunUnreachable("site百度收录量(\"example-shop.com\",输出到 c);\nGetFileExt(\"a.txt\", out after);", out output);
+            Assert.Contains("site百度收录量发生错误", output);
+            Assert.False(v.ContainsKey("c") || v.ContainsKey("after"));
         }
 
         [Fact]

@@ -78,6 +78,10 @@ namespace Tests
             Assert.Equal(new object[] { "6", "5", "1290", "37", "215", "3", "203.0.113.10", "北京市 电信", "9年6月3天", "2016年05月20日", "2027年05月20日",
                                         "京ICP备16012345号-1", "企业", "示例商城网络科技有限公司", "2019-08-02" }.Concat(Enumerable.Repeat((object)N, 15)),
                          RunWithNotice("暂时未能从chinaz获取到权重信息,如需反馈,请联系微信号：wx_example,感谢", "从chinaz获取权重信息", "a,b,c,d,e,f,g,h,i,j,k,l,m,n,o", "www.example-shop.com", "nosuch-domain.net"));
+            string output;
+            var v = WebSites.RunUnreachable("从chinaz获取权重信息(\"example-shop.com\"," + string.Join(",", Enumerable.Range(0, 15).Select(i => "输出到 x" + i)) + ");", out output);
+            Assert.Contains("从chinaz获取权重信息发生错误", output);
+            Assert.False(v.ContainsKey("x0"));
         }
     }
 }

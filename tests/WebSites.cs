@@ -39,6 +39,22 @@ namespace Tests
             WebRequest.DefaultWebProxy = new WebProxy(Proxy);
         }
 
+        /// <summary>
+        /// Runs a script with every web request sent to a closed port on this machine, as when the
+        /// sites cannot be reached.
+        /// </summary>
+        public static SolsaRen.CRVariable RunUnreachable(string script, out string output)
+        {
+            var closed = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            int port = ((IPEndPoint)closed.LocalEndpoint).Port;
+            closed.Stop();
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+            try { return ScriptHost.Run(script, out output); }
+            finally { WebRequest.DefaultWebProxy = proxy; }
+        }
+
         public void Dispose()
         {
             if (!server.HasExited) server.Kill();

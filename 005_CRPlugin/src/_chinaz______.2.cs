@@ -211,8 +211,7 @@ namespace CR_Plugin
                     catch (Exception ex)
                     {
                         // Other exceptions leave the status at its initial "Error". The result
-                        // stays empty, and the fields keep whatever values they had before this
-                        // call.
+                        // stays empty, and the command fails below.
                         WriteError("读取网页" + chinaz_url_address + "发生错误", ex.Message);
                     }
                 }
@@ -239,8 +238,7 @@ namespace CR_Plugin
                 }
                 #endregion
                 // HttpStatusCode.OK turns into the string "OK", and it is lower-cased before the
-                // comparison. Any other status leaves every output field unchanged from the value
-                // it had on entry to this method.
+                // comparison. Any other status fails the command below, and nothing is written out.
                 if (chinaz_url_responseStatus.ToLower() == "ok")//正常返回
                 {
                     #region 先给一些值赋初始值
@@ -381,8 +379,8 @@ namespace CR_Plugin
                     rx_i = -1;
                     rx = null;
                     #endregion
-                    // These two are reset only on the OK path. When the first request fails, they
-                    // are output as whatever values the fields already held.
+                    // These two are reset only on the OK path; when the first request fails,
+                    // nothing is written out.
                     china_br_360 = "未获取";
                     external_link = "未获取";//外链
                     // The rank still holds the placeholder set above when the page did not match,
@@ -1082,6 +1080,11 @@ namespace CR_Plugin
                         rx_i = -1;
                         rx2 = null;
                     }
+                }
+                else
+                {
+                    WriteError("从chinaz获取权重信息发生错误", chinaz_url_responseStatus);
+                    return false;
                 }
                 //获取返回结果并输出
                 base.Variables[OutParamNames[0]] = chinaz_baidu_rank;
