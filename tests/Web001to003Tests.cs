@@ -46,6 +46,10 @@ namespace Tests
             Assert.Equal(new object[] { "6", "2016-05-20", "2027-05-20", "示例商城", "示例商城网络科技有限公司", "京ICP备16012345号-1" },
                          new[] { v["a1"], v["a2"], v["a3"], v["a4"], v["a5"], v["a6"] });
             Assert.Equal(new object[] { "2", "未获取", "未获取" }, new[] { v["b1"], v["b2"], v["b6"] });
+            string output;
+            v = WebSites.RunUnreachable("从搜狗获取site信息(\"example-shop.com\",输出到 c1,输出到 c2,输出到 c3,输出到 c4,输出到 c5,输出到 c6);", out output);
+            Assert.Contains("从搜狗site指令中获取站长信息发生错误", output);
+            Assert.False(v.ContainsKey("c1"));
         }
 
         [Fact]

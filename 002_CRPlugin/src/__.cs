@@ -353,7 +353,7 @@ namespace CR_Plugin
                 }
 
                 // Status names are compared case-insensitively. Only "OK" goes on to parsing. Any
-                // other status leaves all fields as they were.
+                // other status fails the command below, and nothing is written out.
                 if (CurrentStatusCode.ToLower() == "ok")
                 {
                     // Every field defaults to "未获取" before parsing, so a missing match still
@@ -759,6 +759,11 @@ namespace CR_Plugin
                         reg2 = null;
                         reg_b2 = false;
                     }
+                }
+                else
+                {
+                    WriteError("从搜狗site指令中获取站长信息发生错误", CurrentStatusCode);
+                    return false;
                 }
                 // The output order must follow GetHelp: rank, creation time, expiry time, site
                 // name, company name, ICP number.
