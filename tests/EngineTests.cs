@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Calc.AST;
 using Calc.Interpreter;
@@ -211,10 +212,10 @@ namespace Tests
         [Fact]
         public void PluginsManSkipsADllThatIsNotAnAssembly()
         {
-            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "crnative-" + Guid.NewGuid().ToString("N"));
-            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(dir, "CR1PluginsLibraryDir"));
-            System.IO.File.WriteAllBytes(System.IO.Path.Combine(dir, "native.dll"), new byte[] { 0x4d, 0x5a, 0, 0 });
-            System.IO.File.Copy(System.IO.Path.Combine(ScriptHost.PluginsDir, "CR1PluginsLibraryDir", "007_CRPlugin.dll"), System.IO.Path.Combine(dir, "z.dll"));
+            string dir = Path.Combine(Path.GetTempPath(), "crnative-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(dir, "CR1PluginsLibraryDir"));
+            File.WriteAllBytes(Path.Combine(dir, "native.dll"), new byte[] { 0x4d, 0x5a, 0, 0 });
+            File.Copy(Path.Combine(ScriptHost.PluginsDir, "CR1PluginsLibraryDir", "007_CRPlugin.dll"), Path.Combine(dir, "z.dll"));
             Assert.Contains(PluginsMan.GetCRPluginList(dir).Values.SelectMany(g => g.Values), p => p.PluginName == "FileExist");
         }
 
