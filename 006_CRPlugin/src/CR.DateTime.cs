@@ -96,10 +96,10 @@ namespace CR_Plugin
                 double timestamp = Convert.ToDouble(ParamValues[0]);
                 System.DateTime dt = System.DateTime.MinValue;
                 // This is built with DateTimeKind.Unspecified, which ToLocalTime treats as UTC.
-                System.DateTime dtDateTimeStar = new System.DateTime(1970, 1, 1);
+                System.DateTime epoch = new System.DateTime(1970, 1, 1);
                 // The seconds are added to the UTC epoch and the sum is converted to local time, so
                 // the offset in force on the target date, daylight saving included, applies.
-                dt = TimeZone.CurrentTimeZone.ToLocalTime(dtDateTimeStar.AddSeconds(timestamp));
+                dt = TimeZone.CurrentTimeZone.ToLocalTime(epoch.AddSeconds(timestamp));
                 Variables[OutParamNames[0]] = dt.ToString();
                 this.FirstOutput(); 
 	        }
@@ -163,11 +163,11 @@ namespace CR_Plugin
             try
             {
                 System.DateTime dt = Convert.ToDateTime(ParamValues[0]);        
-                System.DateTime Time_start = new System.DateTime(1970, 1, 1);
+                System.DateTime epoch = new System.DateTime(1970, 1, 1);
                 // The local input is converted to UTC with the offset in force on its own date, so
                 // the subtraction yields UTC-based seconds. It mirrors StampToDateTime, so a round
                 // trip through both returns the same stamp.
-                TimeSpan ts = TimeZone.CurrentTimeZone.ToUniversalTime(dt) - Time_start;
+                TimeSpan ts = TimeZone.CurrentTimeZone.ToUniversalTime(dt) - epoch;
                 // The stamp is stored as a double and may carry fractional seconds; seconds before
                 // 1970 come out negative.
                 Variables[OutParamNames[0]] = ts.TotalSeconds;
@@ -409,7 +409,7 @@ namespace CR_Plugin
         {
             // Parse and format failures are caught and reported through this flag instead of
             // failing the command. Process always returns true and still calls FirstOutput.
-            bool Is = true;
+            bool isDateTime = true;
             try
             {
                 // The number of arguments selects the mode: none gives the current time in the
@@ -455,14 +455,14 @@ namespace CR_Plugin
             catch (Exception er)
             {
                 this.WriteError("时间转换时发生错误", er.Message);
-                Is = false;
+                isDateTime = false;
             }
 
             // The success flag is written only when the caller supplies a second out variable.
             // Without it, a failure is visible only through WriteError.
             if (this.OutParamNames.Length > 1)
             {
-                Variables[OutParamNames[1]] = Is;
+                Variables[OutParamNames[1]] = isDateTime;
             }
 
             this.FirstOutput();
@@ -556,8 +556,8 @@ namespace CR_Plugin
                         // years and 30-day months. For example, 800 days gives 2 years (730), then
                         // 70 / 30 = 2 months, leaving 10 days.
                         long day = Convert.ToInt64(ts.TotalDays);
-                        long years = Convert.ToInt64(day / 365);
-                        long month = Convert.ToInt64((day - (years * 365)) / 30);
+                        long years = day / 365;
+                        long month = (day - (years * 365)) / 30;
                         long days = day -(30 * month)-(years * 365);
                         Variables[OutParamNames[0]] = years + "年" + month + "月" + days + "日";
                         break;
