@@ -584,7 +584,7 @@ namespace CR_Plugin
                             // The reply is expected to look like ({"br360":"7"}), which gives
                             // china_br_360 the value 7. Because of \d*, a reply with empty quotes
                             // sets the field to the empty string instead of the placeholder.
-                            string chinaz_baidu_rank_360_url_regexp = @"\({""br360"":""(?<china_br_360>\d*)""}\)";
+                            string china_br_360_regexp = @"\({""br360"":""(?<china_br_360>\d*)""}\)";
                             int ResultItem360 = 0;
                             int ExportType360 = 2;
                             dynamic ExportValue360 = null;
@@ -601,7 +601,7 @@ namespace CR_Plugin
                             {
                                 try
                                 {
-                                    rx360 = new Regex(Convert.ToString(chinaz_baidu_rank_360_url_regexp), regexOptions360);//用来查找的正则表达式           //正则表达式的构造函数
+                                    rx360 = new Regex(Convert.ToString(china_br_360_regexp), regexOptions360);//用来查找的正则表达式           //正则表达式的构造函数
                                 }
                                 catch (Exception ex)
                                 {
@@ -628,7 +628,7 @@ namespace CR_Plugin
                                     {
                                         if (is_show_error360)
                                         {
-                                            WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", Convert.ToString(chinaz_baidu_rank_360_url_regexp) + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(chinaz360rank_url_html));
+                                            WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", Convert.ToString(china_br_360_regexp) + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(chinaz360rank_url_html));
                                         }
                                         is_try = false;
                                         break;
@@ -687,7 +687,7 @@ namespace CR_Plugin
                         // This runs against chinaz_url_html, the first page, so it does not depend
                         // on the 360 request succeeding. If nothing matches, enkey stays empty and
                         // the outlink request below is skipped entirely.
-                        string chinaz_baidu_rank_url_regexp2 = @"var dekey='(?<enkey>[^']*)'";
+                        string enkey_regexp = @"var dekey='(?<enkey>[^']*)'";
                         int ResultItem2 = 0;
                         int ExportType2 = 2;
                         dynamic ExportValue2 = null;
@@ -698,7 +698,7 @@ namespace CR_Plugin
                         bool is_try2 = true;
                         try
                         {
-                            rx2 = new Regex(Convert.ToString(chinaz_baidu_rank_url_regexp2), regexOptions2);//用来查找的正则表达式           //正则表达式的构造函数
+                            rx2 = new Regex(Convert.ToString(enkey_regexp), regexOptions2);//用来查找的正则表达式           //正则表达式的构造函数
                         }
                         catch (Exception ex)
                         {
@@ -728,7 +728,7 @@ namespace CR_Plugin
                             {
                                 if (is_show_error2)
                                 {
-                                    WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", Convert.ToString(chinaz_baidu_rank_url_regexp2) + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(chinaz_url_html));
+                                    WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", Convert.ToString(enkey_regexp) + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(chinaz_url_html));
                                 }
                                 is_try2 = false;
                             }
@@ -979,7 +979,7 @@ namespace CR_Plugin
                                 #region 抓取html并分析========================================================抓取external_link_url_html
                                 // The reply is expected to contain result:"...". The text between
                                 // the quotes becomes external_link and may be empty.
-                                string external_link_url_html_url_regexp = @"result:""(?<external_link>[^""]*)""";
+                                string external_link_regexp = @"result:""(?<external_link>[^""]*)""";
                                 int ResultItem3 = 0;
                                 int ExportType3 = 2;
                                 dynamic ExportValue3 = null;
@@ -994,7 +994,7 @@ namespace CR_Plugin
                                 {
                                     try
                                     {
-                                        rx3 = new Regex(Convert.ToString(external_link_url_html_url_regexp), regexOptions3);//用来查找的正则表达式           //正则表达式的构造函数
+                                        rx3 = new Regex(Convert.ToString(external_link_regexp), regexOptions3);//用来查找的正则表达式           //正则表达式的构造函数
                                     }
                                     catch (Exception ex)
                                     {
@@ -1021,7 +1021,7 @@ namespace CR_Plugin
                                         {
                                             if (is_show_error3)
                                             {
-                                                WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", Convert.ToString(external_link_url_html_url_regexp) + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(external_link_url_html));
+                                                WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", Convert.ToString(external_link_regexp) + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(external_link_url_html));
                                             }
                                             is_try3 = false;
                                             break;
