@@ -51,7 +51,7 @@ namespace CR_Plugin
                     // Encode is always empty at this point, so the comparison is false and the
                     // encoding is always utf-8. A non-empty Encode also means the error path below
                     // uses Encoding.GetEncoding instead of detecting the encoding.
-                    Encode = Encode == "auto" ? "" : "utf-8".ToString();
+                    Encode = Encode == "auto" ? "" : "utf-8";
                 }
                 bool AllowAutoRedirect = false;
                 if (param_count > 4)
@@ -414,7 +414,7 @@ namespace CR_Plugin
                         if (param_count360 > 3)
                         {
                             // As with the main request, this always resolves to utf-8.
-                            Encode360 = Encode360 == "auto" ? "" : "utf-8".ToString();
+                            Encode360 = Encode360 == "auto" ? "" : "utf-8";
                         }
                         bool AllowAutoRedirect360 = false;
                         if (param_count360 > 4)
@@ -601,7 +601,7 @@ namespace CR_Plugin
                             {
                                 try
                                 {
-                                    rx360 = new Regex(Convert.ToString(china_br_360_regexp), regexOptions360);//用来查找的正则表达式           //正则表达式的构造函数
+                                    rx360 = new Regex(china_br_360_regexp, regexOptions360);//用来查找的正则表达式           //正则表达式的构造函数
                                 }
                                 catch (Exception ex)
                                 {
@@ -628,7 +628,7 @@ namespace CR_Plugin
                                     {
                                         if (is_show_error360)
                                         {
-                                            WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", Convert.ToString(china_br_360_regexp) + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(chinaz360rank_url_html));
+                                            WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", china_br_360_regexp + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(chinaz360rank_url_html));
                                         }
                                         is_try = false;
                                         break;
@@ -698,7 +698,7 @@ namespace CR_Plugin
                         bool is_try2 = true;
                         try
                         {
-                            rx2 = new Regex(Convert.ToString(enkey_regexp), regexOptions2);//用来查找的正则表达式           //正则表达式的构造函数
+                            rx2 = new Regex(enkey_regexp, regexOptions2);//用来查找的正则表达式           //正则表达式的构造函数
                         }
                         catch (Exception ex)
                         {
@@ -728,7 +728,7 @@ namespace CR_Plugin
                             {
                                 if (is_show_error2)
                                 {
-                                    WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", Convert.ToString(enkey_regexp) + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(chinaz_url_html));
+                                    WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", enkey_regexp + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(chinaz_url_html));
                                 }
                                 is_try2 = false;
                             }
@@ -810,7 +810,7 @@ namespace CR_Plugin
                             if (param_count_ext > 3)
                             {
                                 // This always resolves to utf-8, like the other two requests.
-                                Encode_ext = Encode_ext == "auto" ? "" : "utf-8".ToString();
+                                Encode_ext = Encode_ext == "auto" ? "" : "utf-8";
                             }
                             bool AllowAutoRedirect_ext = false;
                             if (param_count_ext > 4)
@@ -994,7 +994,7 @@ namespace CR_Plugin
                                 {
                                     try
                                     {
-                                        rx3 = new Regex(Convert.ToString(external_link_regexp), regexOptions3);//用来查找的正则表达式           //正则表达式的构造函数
+                                        rx3 = new Regex(external_link_regexp, regexOptions3);//用来查找的正则表达式           //正则表达式的构造函数
                                     }
                                     catch (Exception ex)
                                     {
@@ -1021,7 +1021,7 @@ namespace CR_Plugin
                                         {
                                             if (is_show_error3)
                                             {
-                                                WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", Convert.ToString(external_link_regexp) + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(external_link_url_html));
+                                                WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", external_link_regexp + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(external_link_url_html));
                                             }
                                             is_try3 = false;
                                             break;
