@@ -65,10 +65,10 @@ namespace CR_Plugin
                 // any file is touched.
                 if (Variables[ObjectParams[0]] is Stream)
                 {
-                    Stream jstemp = Variables[ObjectParams[0]] as Stream;
+                    Stream source = Variables[ObjectParams[0]] as Stream;
                     // Rewinds so the whole stream is written, however far it was read before; a
                     // stream that cannot seek throws here.
-                    jstemp.Seek(0, SeekOrigin.Begin);
+                    source.Seek(0, SeekOrigin.Begin);
 
                     // Without a second parameter, or when it is false, the file is truncated or
                     // created.
@@ -98,7 +98,7 @@ namespace CR_Plugin
                     {
                         // length is reused as the request size; Read returns 0 at the end, which
                         // ends the loop.
-                        length = jstemp.Read(tempdata, 0, length);
+                        length = source.Read(tempdata, 0, length);
                         if (length <= 0)
                         {
                             break;
