@@ -209,11 +209,11 @@ namespace CR_Plugin
                     {
                         // The captured lines are joined without separators, because the handlers
                         // drop the line breaks.
-                        Variables[OutParamNames[0]] = (object)m_OutputInfo;
+                        Variables[OutParamNames[0]] = m_OutputInfo;
                     }
                     if (OutParamNames.Length > 1)
                     {
-                        Variables[OutParamNames[1]] = (object)m_ErrorInfo;
+                        Variables[OutParamNames[1]] = m_ErrorInfo;
                     }
                 }
                 // AddProcess is called only when a wait mode was given and it is not -1.
@@ -365,9 +365,9 @@ namespace CR_Plugin
                 return -1;
             }
 
-            Int32 psid = Convert.ToInt32(mo["ParentProcessId"], CultureInfo.InvariantCulture);
+            Int32 parentId = Convert.ToInt32(mo["ParentProcessId"], CultureInfo.InvariantCulture);
             mo.Dispose();
-            return (psid);
+            return (parentId);
         }
         #endregion
     }
