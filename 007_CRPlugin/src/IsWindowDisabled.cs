@@ -68,7 +68,6 @@ namespace CR_Plugin
                 // The script passes the handle as an integer; it is cast straight to a pointer
                 // with no check that the window exists.
                 IntPtr m_Handle = (IntPtr)ParamValues[0].toInt();
-                System.Text.StringBuilder classname = new StringBuilder(256);
 
                 // The style word is a bit set, so the disabled flag is tested by masking, not by
                 // comparing the whole value.
