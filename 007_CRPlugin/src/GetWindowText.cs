@@ -74,9 +74,8 @@ namespace CR_Plugin
                 // Text longer than the buffer is cut short, and an empty title gives an empty
                 // string.
                 Win32API.SendMessage(hwnd, Win32API.WM_GETTEXT, 2480, sb);
-                string re = sb.ToString();
                 // The output is always a string, never null.
-                Variables[OutParamNames[0]] = re;
+                Variables[OutParamNames[0]] = sb.ToString();
                 FirstOutput();
             }
             catch (Exception ex)
