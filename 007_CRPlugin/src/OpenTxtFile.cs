@@ -48,7 +48,7 @@ namespace CR_Plugin
                 // second open.
                 using (FileStream fs = new FileStream(System.IO.Path.Combine(CRPath, ParamValues[0].toString()), FileMode.Open, FileAccess.Read))
                 {
-                    string fileType = "gb2312";
+                    string fallbackEncodingName = "gb2312";
                     BinaryReader br = new BinaryReader(fs, Encoding.Default);
                     Byte[] fileHead = br.ReadBytes(3);
                     br.Close();
@@ -75,17 +75,17 @@ namespace CR_Plugin
                             {
                                 // UTF-8 without a signature is indistinguishable here and is
                                 // decoded as GB2312.
-                                fileEncode = System.Text.Encoding.GetEncoding(fileType); //末尾为UTF-8无签名,取为GB2312
+                                fileEncode = System.Text.Encoding.GetEncoding(fallbackEncodingName); //末尾为UTF-8无签名,取为GB2312
                             }
                         }
                         else
                         {
-                            fileEncode = System.Text.Encoding.GetEncoding(fileType);
+                            fileEncode = System.Text.Encoding.GetEncoding(fallbackEncodingName);
                         }
                     }
                     else
                     {
-                        fileEncode = System.Text.Encoding.GetEncoding(fileType);
+                        fileEncode = System.Text.Encoding.GetEncoding(fallbackEncodingName);
                     }
                     fs.Close();
                 }
