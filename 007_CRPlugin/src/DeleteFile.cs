@@ -57,7 +57,7 @@ namespace CR_Plugin
         {
             // Stays false only when an exception occurs; a file that does not exist still counts
             // as success.
-            bool re = false;
+            bool succeeded = false;
             try
             {
                 FileInfo file = new FileInfo(Path.Combine(CRPath, ParamValues[0].toString()));
@@ -66,7 +66,7 @@ namespace CR_Plugin
                 {
                     file.Delete();
                 }
-                re = true;
+                succeeded = true;
             }
             catch (Exception ex)
             {
@@ -75,7 +75,7 @@ namespace CR_Plugin
             // The output parameter is optional, so it is written only when one was given.
             if (OutParamNames.Length != 0)
             {
-                Variables[OutParamNames[0]] = re;
+                Variables[OutParamNames[0]] = succeeded;
             }
             FirstOutput();
             // The command always returns true; failure shows only through the optional output.
