@@ -66,8 +66,8 @@ namespace CR_Plugin
 				else
 					keyword_en	=	HttpUtility.UrlDecode(keyword.ToString(), temp_Enc); //要检查的关键词
 				
-				rn	=	((int)(10));
-				pagesize		=	 ((int)(1));//要读取的页数
+				rn	=	10;
+				pagesize		=	 1;//要读取的页数
 				
 				
 				// With checkrow 100 and rn 10, pagesize = (100 - 1) / 10 + 1 = 10 pages. The minus
@@ -75,14 +75,14 @@ namespace CR_Plugin
 				if (checkrow > rn) {
 					pagesize		=	 (checkrow - 1) / rn + 1;
 				}
-				s_pager	=	((int)(1));//当前页
+				s_pager	=	1;//当前页
 				
 				
 				do
 				{
 					
 					if (s_pager > 1) {
-						rank = s_pager * 10 - 10;
+						rank = s_pager * rn - rn;
 					}
 					
 					// Page 1 uses the full results page. Later pages use the ajax endpoint with
@@ -96,18 +96,18 @@ namespace CR_Plugin
 					
 					so_reff 		=	 "https://m.sogou.com";
 					string url	=	System.Convert.ToString(so_url);	//要浏览的地址
-					long fw		=	((int)(3)); // 浏览器失败之后重新浏览次数
-					long timeout60		=	((int)(10000)); //浏览超时时长(毫秒)
+					long fw		=	3; // 浏览器失败之后重新浏览次数
+					long timeout60		=	10000; //浏览超时时长(毫秒)
 					string webCharset	=	String.Empty;	//已知的网页编码格式
 					// requestParamCount is 14, so only the blocks guarded by values below 14 run.
 					// acceptTypeValue, saveHtmlValue, isMasterAddressValue and
 					// followTitleRefreshJumpValue are null and are never read.
 					if (requestParamCount > 3) {
-					webCharset	=	webCharset == "auto" ? String.Empty : System.Convert.ToString("utf-8");
+					webCharset	=	webCharset == "auto" ? String.Empty : "utf-8";
 					}
-					bool isHTTPS	=	((Boolean)(false));	//是否是https模式
+					bool isHTTPS	=	false;	//是否是https模式
 					if (requestParamCount > 4) {
-					isHTTPS		=	((Boolean)(true));
+					isHTTPS		=	true;
 					}
 					string fakeRef	=	String.Empty;	//伪造的引用页
 					if (requestParamCount > 5) {
@@ -115,26 +115,26 @@ namespace CR_Plugin
 					}
 					string postDataStr	=	String.Empty;	//post数据字符串
 					if (requestParamCount > 6) {
-					postDataStr		=	System.Convert.ToString("");
+					postDataStr		=	"";
 					}
 					string acceptLanguage	=	String.Empty;	//请求语言
 					if (requestParamCount > 7) {
-					acceptLanguage		=	System.Convert.ToString("zh-CN");
+					acceptLanguage		=	"zh-CN";
 					}
-					Boolean AllowAutoRedirect	=	((Boolean)(true));	//是否跟进HTTP请求的转向
+					Boolean AllowAutoRedirect	=	true;	//是否跟进HTTP请求的转向
 					if (requestParamCount > 8) {
-					AllowAutoRedirect		=	((Boolean)(true));
+					AllowAutoRedirect		=	true;
 					}
 					string encodingExceptions	=	String.Empty;	//需要的编码
 					if (requestParamCount > 9) {
-					encodingExceptions		=	System.Convert.ToString("");
+					encodingExceptions		=	"";
 					}
 								
 					string sLine		=	String.Empty;
 					
 					
 					if (requestParamCount > 10) {
-						sLine		=	System.Convert.ToString("");
+						sLine		=	"";
 						if (sLine.Trim() != string.Empty)
 						{
 							sLine = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, sLine);
@@ -145,8 +145,8 @@ namespace CR_Plugin
 					string client_cert_p12	=	string.Empty;
 					string cert_password	=	string.Empty;
 					if (requestParamCount > 11) {
-						client_cert_p12		=	System.Convert.ToString("");
-						cert_password		=	System.Convert.ToString("");
+						client_cert_p12		=	"";
+						cert_password		=	"";
 						
 					}
 					
@@ -160,17 +160,17 @@ namespace CR_Plugin
 					AcceptType		=		acceptTypeValue.ToString();
 					}
 					
-					Boolean saveHtml	=	((Boolean)(false));	//是否保存网页至本地
+					Boolean saveHtml	=	false;	//是否保存网页至本地
 					if (requestParamCount > 15) {
 					saveHtml		= (Boolean)saveHtmlValue;
 					}
 					
-					Boolean isMasterAddress	=	((Boolean)(false));	//是否是主站的地址
+					Boolean isMasterAddress	=	false;	//是否是主站的地址
 					if (requestParamCount > 16) {
 					isMasterAddress		= (Boolean)isMasterAddressValue;
 					}
 					
-					Boolean followTitleRefreshJump	=	((Boolean)(false));	//是否跟进title中包含refresh的URL
+					Boolean followTitleRefreshJump	=	false;	//是否跟进title中包含refresh的URL
 					if (requestParamCount > 17) {
 					followTitleRefreshJump		=		(Boolean)followTitleRefreshJumpValue;
 					}
@@ -282,7 +282,7 @@ namespace CR_Plugin
 							{
 								// The pattern is built anew on every pass. A pattern that fails to
 								// compile ends the run with false and logs the page source.
-								WriteError("AnalyzeText 分析时出错(new Regex)", Convert.ToString(ex.Message + "\r\n\r\n") + Convert.ToString(so_html));
+								WriteError("AnalyzeText 分析时出错(new Regex)", ex.Message + "\r\n\r\n" + Convert.ToString(so_html));
 								return false;
 							}
 							
@@ -367,9 +367,9 @@ namespace CR_Plugin
 								//定义 替换网页上无用的html内容使用正则
 								if (infoReplaceMode == 3 || infoReplaceMode == 4) {
 									RegexOptions reOption15 = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript;
-									pagetitle = Regex.Replace(Convert.ToString(pagetitle), Convert.ToString("<div class=\"info\">[\\S|\\s]*?</div>"), Convert.ToString(""), reOption15);
+									pagetitle = Regex.Replace(Convert.ToString(pagetitle), "<div class=\"info\">[\\S|\\s]*?</div>", "", reOption15);
 								} else {
-									pagetitle 	=	Convert.ToString(pagetitle).Replace(Convert.ToString("<div class=\"info\">[\\S|\\s]*?</div>"),Convert.ToString(""));
+									pagetitle 	=	Convert.ToString(pagetitle).Replace("<div class=\"info\">[\\S|\\s]*?</div>","");
 								}
 							}
 							catch (Exception ex)
@@ -384,9 +384,9 @@ namespace CR_Plugin
 								// the HTML is cleared.
 								if (citeReplaceMode == 3 || citeReplaceMode == 4) {
 									RegexOptions reOption26 = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript;
-									pagetitle = Regex.Replace(Convert.ToString(pagetitle), Convert.ToString("<cite class=\"title-cite\">[\\S|\\s]*?</cite>"), Convert.ToString(""), reOption26);
+									pagetitle = Regex.Replace(Convert.ToString(pagetitle), "<cite class=\"title-cite\">[\\S|\\s]*?</cite>", "", reOption26);
 								} else {
-									pagetitle 	=	Convert.ToString(pagetitle).Replace(Convert.ToString("<cite class=\"title-cite\">[\\S|\\s]*?</cite>"),Convert.ToString(""));
+									pagetitle 	=	Convert.ToString(pagetitle).Replace("<cite class=\"title-cite\">[\\S|\\s]*?</cite>","");
 								}
 							}
 							catch (Exception ex)
@@ -463,7 +463,7 @@ namespace CR_Plugin
 								}
 								catch (Exception ex)
 								{
-									WriteError("AnalyzeText 分析时出错(new Regex)", Convert.ToString(ex.Message + "\r\n\r\n") + Convert.ToString(jump_url));
+									WriteError("AnalyzeText 分析时出错(new Regex)", ex.Message + "\r\n\r\n" + Convert.ToString(jump_url));
 									return false;
 								}
 								
@@ -580,7 +580,7 @@ namespace CR_Plugin
 			try
 			{
 				//参数millisecondsTimeout 表示线程睡眠的毫秒数。 Int32.MaxValue(2147483647)表示无限期睡眠
-				Thread.Sleep(System.Convert.ToInt32(2000));
+				Thread.Sleep(2000);
 			}
 			catch (Exception ex)
 			{
