@@ -96,8 +96,8 @@ namespace CR_Plugin
 					
 					so_reff 		=	 "https://m.sogou.com";
 					string url	=	System.Convert.ToString(so_url);	//要浏览的地址
-					long fw		=	3; // 浏览器失败之后重新浏览次数
-					long timeout60		=	10000; //浏览超时时长(毫秒)
+					long tryMax		=	3; // 浏览器失败之后重新浏览次数
+					long timeout		=	10000; //浏览超时时长(毫秒)
 					string webCharset	=	String.Empty;	//已知的网页编码格式
 					// requestParamCount is 14, so only the blocks guarded by values below 14 run.
 					// acceptTypeValue, saveHtmlValue, isMasterAddressValue and
@@ -105,9 +105,9 @@ namespace CR_Plugin
 					if (requestParamCount > 3) {
 					webCharset	=	webCharset == "auto" ? String.Empty : "utf-8";
 					}
-					bool isHTTPS	=	false;	//是否是https模式
+					bool allowAutoRedirect	=	false;	//是否跟进HTTP请求的转向
 					if (requestParamCount > 4) {
-					isHTTPS		=	true;
+					allowAutoRedirect		=	true;
 					}
 					string fakeRef	=	String.Empty;	//伪造的引用页
 					if (requestParamCount > 5) {
@@ -121,9 +121,9 @@ namespace CR_Plugin
 					if (requestParamCount > 7) {
 					acceptLanguage		=	"zh-CN";
 					}
-					Boolean AllowAutoRedirect	=	true;	//是否跟进HTTP请求的转向
+					Boolean keepAlive	=	true;	//是否保持连接
 					if (requestParamCount > 8) {
-					AllowAutoRedirect		=	true;
+					keepAlive		=	true;
 					}
 					string encodingExceptions	=	String.Empty;	//需要的编码
 					if (requestParamCount > 9) {
@@ -150,9 +150,9 @@ namespace CR_Plugin
 						
 					}
 					
-					string proxyIP	=	String.Empty;
+					string userAgent	=	String.Empty;
 					if (requestParamCount > 13) {
-					proxyIP		=		System.Convert.ToString(UserAgent);
+					userAgent		=		System.Convert.ToString(UserAgent);
 					}
 					
 					string AcceptType	=	String.Empty;	//允许响应的类型
@@ -193,21 +193,21 @@ namespace CR_Plugin
 					}
 					
 					string _html	=	String.Empty;
-					string responseStatus	=	String.Empty;
-					string error_type	=		"Error";
-					string strContentType	=		String.Empty;
-					int sarr = 0;
-					bool has_tried = false;
+					string responseUrl	=	String.Empty;
+					string statusCode	=		"Error";
+					string statusDescription	=		String.Empty;
+					int tries = 0;
+					bool success = false;
 					Stream BinaryStream	=	null;
-					// A fetch is tried at most fw (3) times and stops at the first call that does
+					// A fetch is tried at most tryMax (3) times and stops at the first call that does
 					// not throw. On a WebException that has a response, the status code and the
 					// error page body are kept, so so_html holds that body instead of results.
-					while (sarr < fw)
+					while (tries < tryMax)
 					{
-						sarr++;
+						tries++;
 						try 
 						{
-							_html = CrazyRobotTools.Net.ReadHtmlFromURL(url, timeout60, cookies, webCharset, isHTTPS, fakeRef, postDataStr, acceptLanguage, AllowAutoRedirect, out error_type, out strContentType, out responseStatus, encodingExceptions, sLine, client_cert_p12, cert_password, proxyIP, AcceptType, saveHtml, isMasterAddress, followTitleRefreshJump, Headers, out has_tried, out BinaryStream);
+							_html = CrazyRobotTools.Net.ReadHtmlFromURL(url, timeout, cookies, webCharset, allowAutoRedirect, fakeRef, postDataStr, acceptLanguage, keepAlive, out statusCode, out statusDescription, out responseUrl, encodingExceptions, sLine, client_cert_p12, cert_password, userAgent, AcceptType, saveHtml, isMasterAddress, followTitleRefreshJump, Headers, out success, out BinaryStream);
 							break; //如果抓取成功，就退出循环
 						} 
 						catch(WebException wex) 
@@ -215,7 +215,7 @@ namespace CR_Plugin
 							WriteError("读取网页" + url + "发生错误", wex.Message);
 							if (wex.Response != null) {
 								HttpWebResponse response	=	wex.Response as HttpWebResponse; //响应信息
-								error_type	=	System.Convert.ToString(response.StatusCode);
+								statusCode	=	System.Convert.ToString(response.StatusCode);
 								Stream myResponseStream = CrazyRobotTools.GZip.GetGzipStream(response); //可支持gzip和deflate
 								Encoding enc;
 								if (webCharset == String.Empty) {
@@ -226,7 +226,7 @@ namespace CR_Plugin
 								StreamReader myStreamReader = new StreamReader(myResponseStream, enc);
 								_html	=	myStreamReader.ReadToEnd();
 							} else {
-								error_type	=	System.Convert.ToString(wex.Status);
+								statusCode	=	System.Convert.ToString(wex.Status);
 							}
 						}
 						catch(Exception ex) 
@@ -239,7 +239,7 @@ namespace CR_Plugin
 						so_html	=	_html; //网页源码
 					}
 					if (resultMode > 1) {
-						status	=	error_type; 	//http状态码
+						status	=	statusCode; 	//http状态码
 					}
 					// The cookie container is kept on the instance, so later pages send the
 					// cookies collected from earlier ones.
@@ -257,7 +257,7 @@ namespace CR_Plugin
 					// Results are parsed only when the status text is OK, compared without case.
 					// Any other status skips the page but still sleeps and moves on to the next
 					// one.
-					if (error_type.ToLower() == "ok")
+					if (statusCode.ToLower() == "ok")
 					{
 						
 						jump_url			=	 "";//获取到的网址
