@@ -265,8 +265,8 @@ namespace CR_Plugin
 						pagetitle 		=	 "" ; //检查到网址匹配 标题
 						MatchCollection ret = null; //使用正则部分
 						int i = -1;
-						Regex regex11 = null;
-						RegexOptions reOption11 = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript;
+						Regex regexrank = null;
+						RegexOptions reOptionrank = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript;
 						bool collectionOrMatch = true; //默认true 首次读取匹配集合
 						
 						// Matches runs only on the first pass because collectionOrMatch is cleared
@@ -276,7 +276,7 @@ namespace CR_Plugin
 						{
 							try
 							{
-								regex11	= new Regex(Convert.ToString(rank_regexp), reOption11);
+								regexrank	= new Regex(Convert.ToString(rank_regexp), reOptionrank);
 							}
 							catch (Exception ex)
 							{
@@ -292,7 +292,7 @@ namespace CR_Plugin
 							{
 								try
 								{
-									ret = regex11.Matches(Convert.ToString(so_html));
+									ret = regexrank.Matches(Convert.ToString(so_html));
 								}
 								catch (Exception ex)
 								{
@@ -321,7 +321,7 @@ namespace CR_Plugin
 									Match mh = ret[i];
 									i++;
 									for (int n1 = 1; n1 < mh.Groups.Count; n1++) {
-										var groupName = regex11.GroupNameFromNumber(n1).Trim();
+										var groupName = regexrank.GroupNameFromNumber(n1).Trim();
 									  // Each named group in the match is written by reflection to
 									  // the field of the same name, so jump_url and pagetitle must
 									  // exist as public instance fields. If one is missing,
@@ -339,7 +339,7 @@ namespace CR_Plugin
 							} else {
 								ret = null; //清除
 								i = -1;	//清除
-								regex11 = null;
+								regexrank = null;
 								collectionOrMatch = false;
 								break;
 							}
@@ -366,8 +366,8 @@ namespace CR_Plugin
 							{
 								//定义 替换网页上无用的html内容使用正则
 								if (infoReplaceMode == 3 || infoReplaceMode == 4) {
-									RegexOptions reOption15 = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript;
-									pagetitle = Regex.Replace(Convert.ToString(pagetitle), "<div class=\"info\">[\\S|\\s]*?</div>", "", reOption15);
+									RegexOptions reOptioninfo = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript;
+									pagetitle = Regex.Replace(Convert.ToString(pagetitle), "<div class=\"info\">[\\S|\\s]*?</div>", "", reOptioninfo);
 								} else {
 									pagetitle 	=	Convert.ToString(pagetitle).Replace("<div class=\"info\">[\\S|\\s]*?</div>","");
 								}
@@ -383,8 +383,8 @@ namespace CR_Plugin
 								// Cite blocks are removed from the title in the same way before
 								// the HTML is cleared.
 								if (citeReplaceMode == 3 || citeReplaceMode == 4) {
-									RegexOptions reOption26 = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript;
-									pagetitle = Regex.Replace(Convert.ToString(pagetitle), "<cite class=\"title-cite\">[\\S|\\s]*?</cite>", "", reOption26);
+									RegexOptions reOptioncite = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript;
+									pagetitle = Regex.Replace(Convert.ToString(pagetitle), "<cite class=\"title-cite\">[\\S|\\s]*?</cite>", "", reOptioncite);
 								} else {
 									pagetitle 	=	Convert.ToString(pagetitle).Replace("<cite class=\"title-cite\">[\\S|\\s]*?</cite>","");
 								}
