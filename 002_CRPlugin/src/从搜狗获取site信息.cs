@@ -97,14 +97,14 @@ namespace CR_Plugin
                 domain = ParamValues[0].toString();
 
                 //全文
-                dynamic obj_html = null;
-                // With the value 2, the "type > 2" checks below never hold, so obj_html is never
-                // read and the no-match message is always allowed.
-                int obj_html_type2 = 2;
+                dynamic reportInfoNoMatch = null;
+                // With the value 2, the "NoMatchSource > 2" checks below never hold, so
+                // reportInfoNoMatch is never read and the no-match message is always allowed.
+                int infoNoMatchSource = 2;
 
                 //站长PC权重
-                dynamic sogourank_obj = null;
-                int sogourank_type2 = 2;
+                dynamic reportRankNoMatch = null;
+                int rankNoMatchSource = 2;
 
                 dynamic rank_cookies = null;
                 dynamic rank_option17 = null;
@@ -596,14 +596,14 @@ namespace CR_Plugin
                                     return false;
                                 }
 
-                                bool bool_reg_retu = false;
-                                if (sogourank_type2 > 2)
+                                bool reportNoMatch = false;
+                                if (rankNoMatchSource > 2)
                                 {
-                                    bool_reg_retu = sogourank_obj;
+                                    reportNoMatch = reportRankNoMatch;
                                 }
                                 else
                                 {
-                                    bool_reg_retu = true;
+                                    reportNoMatch = true;
                                 }
 
                                 if (reg_b3)
@@ -622,7 +622,7 @@ namespace CR_Plugin
                                     // without logging.
                                     if (mcoll3 == null)
                                     {
-                                        if (bool_reg_retu)
+                                        if (reportNoMatch)
                                         {
                                             WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", Convert.ToString(sogou_rank_regexp) + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(sogourank_url_html));
                                         }
@@ -695,14 +695,14 @@ namespace CR_Plugin
                                 return false;
                             }
 
-                            bool bool_reg_retu = false;
-                            if (obj_html_type2 > 2)
+                            bool reportNoMatch = false;
+                            if (infoNoMatchSource > 2)
                             {
-                                bool_reg_retu = obj_html;
+                                reportNoMatch = reportInfoNoMatch;
                             }
                             else
                             {
-                                bool_reg_retu = true;
+                                reportNoMatch = true;
                             }
 
                             if (reg_b2)
@@ -718,7 +718,7 @@ namespace CR_Plugin
                                 }
                                 if (mcoll2 == null)
                                 {
-                                    if (bool_reg_retu)
+                                    if (reportNoMatch)
                                     {
                                         WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", Convert.ToString(sogou_rank_regexp) + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(sogou_url_html));
                                     }
