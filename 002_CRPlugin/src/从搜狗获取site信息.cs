@@ -123,7 +123,7 @@ namespace CR_Plugin
                 // "count > n" checks below exactly as settings passed from a script would.
                 int rank_output = 1;
                 int rank_cookie_mode = 0;
-                // With a count of 6, only the code page, response stream flag and referer are set.
+                // With a count of 6, only the code page, auto-redirect flag and referer are set.
                 // Every option above 5 keeps its default, so the null option objects are never
                 // dereferenced.
                 int rank_param_count = 6;
@@ -150,7 +150,7 @@ namespace CR_Plugin
                 string sogou_url_str = this.sogou_url.ToString();
                 // At most three attempts, each with a 30000 ms timeout.
                 long tryMax_long = 3;
-                long timeout_int = 30000;
+                long timeout = 30000;
                 string CodePage_str = string.Empty;
                 // CodePage_str is always empty before this test, so it never equals "auto" and the
                 // result is always "utf-8".
@@ -158,10 +158,10 @@ namespace CR_Plugin
                 {
                     CodePage_str = (CodePage_str == "auto") ? string.Empty : "utf-8";
                 }
-                bool blnGetResponseStream_bool = false;
+                bool allowAutoRedirect = false;
                 if (url_param_count > 4)
                 {
-                    blnGetResponseStream_bool = true;
+                    allowAutoRedirect = true;
                 }
                 string sogou_index_url_str = string.Empty;
                 // The search home page is sent as the third option to ReadHtmlFromURL. With a
@@ -250,39 +250,39 @@ namespace CR_Plugin
                     }
                 }
                 string readHtmlString = string.Empty;
-                string MethodErr = string.Empty;
+                string responseUrl = string.Empty;
                 // Starts as "Error", so the page is only parsed if a read sets it to an "OK"
                 // status.
                 string CurrentStatusCode = "Error";
                 string CurrentProtocolStatus = string.Empty;
-                int nowTime = 0;
-                bool retrievesWith3xx = false;
+                int tries = 0;
+                bool success = false;
                 System.IO.Stream ReponseStream = null;
 
                 // Retry loop. A successful call breaks at once. Each exception is logged and the
                 // loop tries again until tryMax_long attempts are used.
                 while (true)
                 {
-                    if (nowTime >= tryMax_long)
+                    if (tries >= tryMax_long)
                     {
                         break;
                     }
-                    nowTime += 1;
+                    tries += 1;
                     try
                     {
                         readHtmlString = CrazyRobotTools.Net.ReadHtmlFromURL(
                             sogou_url_str,
-                            timeout_int,
+                            timeout,
                             cookiecon,
                             CodePage_str,
-                            blnGetResponseStream_bool,
+                            allowAutoRedirect,
                             sogou_index_url_str,
                             option6_str,
                             option7_str,
                             option8_bool,
                             out CurrentStatusCode,
                             out CurrentProtocolStatus,
-                            out MethodErr,
+                            out responseUrl,
                             option9_str,
                             option10_str,
                             option11_str,
@@ -293,7 +293,7 @@ namespace CR_Plugin
                             option16_bool,
                             option17_bool,
                             methodPars,
-                            out retrievesWith3xx,
+                            out success,
                             out ReponseStream
                             );
                         break;
@@ -383,7 +383,7 @@ namespace CR_Plugin
                         this.sogourank_url = @"https://www.sogou.com/sogourank?ur=http%3A%2F%2F" + domain + "%2F";
                         string sogourank_url_str = sogourank_url.ToString();
                         tryMax_long = 3;
-                        timeout_int = 30000;
+                        timeout = 30000;
                         CodePage_str = string.Empty;
                         // The second request repeats the same settings from the rank_ variables,
                         // so both requests behave the same. Every shared local is reset first, so
@@ -392,10 +392,10 @@ namespace CR_Plugin
                         {
                             CodePage_str = (CodePage_str == "auto") ? string.Empty : "utf-8";
                         }
-                        blnGetResponseStream_bool = false;
+                        allowAutoRedirect = false;
                         if (rank_param_count > 4)
                         {
-                            blnGetResponseStream_bool = true;
+                            allowAutoRedirect = true;
                         }
                         sogou_index_url_str = string.Empty;
                         if (rank_param_count > 5)
@@ -479,35 +479,35 @@ namespace CR_Plugin
                         // These are reset so that a failed fallback does not reuse the first
                         // page's text or its "OK" status.
                         readHtmlString = string.Empty;
-                        MethodErr = string.Empty;
+                        responseUrl = string.Empty;
                         CurrentStatusCode = "Error";
                         CurrentProtocolStatus = string.Empty;
-                        nowTime = 0;
-                        retrievesWith3xx = false;
+                        tries = 0;
+                        success = false;
                         ReponseStream = null;
 
                         while (true)
                         {
-                            if (nowTime >= tryMax_long)
+                            if (tries >= tryMax_long)
                             {
                                 break;
                             }
-                            nowTime += 1;
+                            tries += 1;
                             try
                             {
                                 readHtmlString = CrazyRobotTools.Net.ReadHtmlFromURL(
                                     sogourank_url_str,
-                                    timeout_int,
+                                    timeout,
                                     cookiecon,
                                     CodePage_str,
-                                    blnGetResponseStream_bool,
+                                    allowAutoRedirect,
                                     sogou_index_url_str,
                                     option6_str,
                                     option7_str,
                                     option8_bool,
                                     out CurrentStatusCode,
                                     out CurrentProtocolStatus,
-                                    out MethodErr,
+                                    out responseUrl,
                                     option9_str,
                                     option10_str,
                                     option11_str,
@@ -518,7 +518,7 @@ namespace CR_Plugin
                                     option16_bool,
                                     option17_bool,
                                     methodPars,
-                                    out retrievesWith3xx,
+                                    out success,
                                     out ReponseStream
                                     );
                                 break;
