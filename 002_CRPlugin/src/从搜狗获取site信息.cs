@@ -648,7 +648,7 @@ namespace CR_Plugin
                                         string gname = reg3.GroupNameFromNumber(i3).Trim();
                                         if (gname != string.Empty)
                                         {
-                                            //四：分配变量   
+                                            //分配变量   
                                             this.GetType().GetField(gname).SetValue(this, m.Groups[i3].Value);
                                         }
                                     }
@@ -742,7 +742,7 @@ namespace CR_Plugin
                                     string gname = reg2.GroupNameFromNumber(i2).Trim();
                                     if (gname != string.Empty)
                                     {
-                                        //四：分配变量   
+                                        //分配变量   
                                         this.GetType().GetField(gname).SetValue(this, m.Groups[i2].Value);
                                     }
                                 }
