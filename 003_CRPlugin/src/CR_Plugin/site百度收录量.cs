@@ -87,7 +87,7 @@ namespace CR_Plugin
 				baidu_check_url = @"https://www.baidu.com/s?wd=site%3A" + check_domain + "&nojc=1";
 				string url = baidu_check_url.ToString();
 				long retry_count = 3;
-				long delay = 30000;
+				long timeoutMs = 30000;
 				string incoding = string.Empty;
 				// Because readParamCount is fixed at 14, the branches with guards up to "> 13"
 				// always run and the "> 14" and higher branches never run. Moving the guards or
@@ -123,10 +123,10 @@ namespace CR_Plugin
 				{
 					KeepAlive = true;
 				}
-				string Httpmethod = string.Empty;
+				string postData = string.Empty;
 				if (readParamCount > 9)
 				{
-					Httpmethod = @"".ToString();
+					postData = @"".ToString();
 				}
 				string Proxy = string.Empty;
 				if (readParamCount > 10)
@@ -144,12 +144,12 @@ namespace CR_Plugin
 					Timeout = @"".ToString();
 					ReadWriteTimeout = @"".ToString();
 				}
-				string Postdata = string.Empty;
+				string requestUserAgent = string.Empty;
 				if (readParamCount > 13)
 				{
-					// This places the user-agent string in the Postdata slot of the request call.
+					// The user agent goes in the 17th argument of the request call.
 					// The position of each argument in ReadHtmlFromURL decides what it means.
-					Postdata = UserAgent.ToString();
+					requestUserAgent = UserAgent.ToString();
 				}
 				string CookiesContainer = string.Empty;
 				if (readParamCount > 14)
@@ -171,35 +171,35 @@ namespace CR_Plugin
 				{
 					DownloadEditor = downloadEditorValue;
 				}
-				System.Net.CookieContainer webproxy = null;
+				System.Net.CookieContainer cookieContainer = null;
 				if (cookieParamCount > 0)
 				{
 					if (cookies == null)
 					{
-						webproxy = new System.Net.CookieContainer();
+						cookieContainer = new System.Net.CookieContainer();
 					}
 					else
 					{
 						// A cookie container left by an earlier run is reused, and it is stored
 						// back into cookies after the request so that session state carries over
 						// between calls.
-						webproxy = cookies as System.Net.CookieContainer;
+						cookieContainer = cookies as System.Net.CookieContainer;
 					}
 				}
-				Dictionary<string, string> prewebproxy = null;
+				Dictionary<string, string> headers = null;
 				if (cookieParamCount > 1)
 				{
 					if (preHeaders != null)
 					{
-						prewebproxy = preHeaders as Dictionary<string, string>;
+						headers = preHeaders as Dictionary<string, string>;
 					}
 				}
 				string resultContext = string.Empty;
-				string ResultInfo = string.Empty;
+				string ResponseUrl = string.Empty;
 				string ResultCode = "Error";
-				string ResultCodeString = string.Empty;
+				string StatusDescription = string.Empty;
 				int retryCounter = 0;
-				bool streamNotClosed = false;
+				bool success = false;
 				System.IO.Stream stream = null;
 				// At most retry_count (3) attempts are made. A success breaks out at once, and a
 				// failed attempt moves straight to the next try with no pause in between.
@@ -208,9 +208,9 @@ namespace CR_Plugin
 					retryCounter++;
 					try
 					{
-						// The stream is handed back open when streamNotClosed is set, so it is
+						// The stream is handed back open on success, so it is
 						// closed after the loop.
-						resultContext = CrazyRobotTools.Net.ReadHtmlFromURL(url, delay, webproxy, incoding, AutoRedirect, Referer, ContentType, Accept, KeepAlive, out ResultCode, out ResultCodeString, out ResultInfo, Httpmethod, Proxy, Timeout, ReadWriteTimeout, Postdata, CookiesContainer, KeepCookies, GetOne, DownloadEditor, prewebproxy, out streamNotClosed, out stream);
+						resultContext = CrazyRobotTools.Net.ReadHtmlFromURL(url, timeoutMs, cookieContainer, incoding, AutoRedirect, Referer, ContentType, Accept, KeepAlive, out ResultCode, out StatusDescription, out ResponseUrl, postData, Proxy, Timeout, ReadWriteTimeout, requestUserAgent, CookiesContainer, KeepCookies, GetOne, DownloadEditor, headers, out success, out stream);
 						break;
 					}
 					catch (System.Net.WebException ex)
@@ -251,7 +251,7 @@ namespace CR_Plugin
 				}
 				if (cookieParamCount > 0)
 				{
-					cookies = webproxy;
+					cookies = cookieContainer;
 				}
 				if (cookieParamCount <= 2)
 				{
