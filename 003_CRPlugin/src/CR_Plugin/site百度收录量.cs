@@ -279,7 +279,7 @@ namespace CR_Plugin
 						MatchCollection mc = null;
 						int c_col_count = -1;
 						Regex baiduRegex = null;
-						RegexOptions aiduRegexOptions = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript;
+						RegexOptions baiduRegexOptions = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript;
 						bool fi = true;
 						// Only the first match is used. After one pass, fi is false and
 						// c_col_count is 1, so the next pass breaks unless the page matched more
@@ -288,7 +288,7 @@ namespace CR_Plugin
 						{
 							try
 							{
-								baiduRegex = new Regex(Convert.ToString(so_count_exp), aiduRegexOptions);
+								baiduRegex = new Regex(Convert.ToString(so_count_exp), baiduRegexOptions);
 							}
 							catch (Exception ex)
 							{
@@ -396,8 +396,8 @@ namespace CR_Plugin
 								// a plain string replace.
 								if ((replaceMode == 3) || (replaceMode == 4 ? replaceRegexFlag == true : false))
 								{
-									RegexOptions VOrgion = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript;
-									so_count = Regex.Replace(Otemp, @",".ToString(), @"".ToString(), VOrgion);
+									RegexOptions replaceOptions = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript;
+									so_count = Regex.Replace(Otemp, @",".ToString(), @"".ToString(), replaceOptions);
 								}
 								else
 								{
