@@ -81,28 +81,28 @@ namespace CR_Plugin
                 // The first parameter is the keyword, the second is the site to look for.
                 check_keyword = base.ParamValues[0].toString();
                 domain = base.ParamValues[1].toString();
-                int Trys = 1;
-                int Encoding_Type = 2;
-                int GetEncodingOrNot = 1;
-                dynamic EncodingValue = null;
-                int Raise = 2;
+                int trimJudge = 1;
+                int trimCharJudge = 2;
+                int itemRealDomainJudge = 1;
+                dynamic goNextValue = null;
+                int goNextJudge = 2;
                 dynamic Headers = null;
-                dynamic EncodingName = null;
-                dynamic CookiesUrl = null;
-                dynamic ParamsName = null;
+                dynamic setHeadersAfterCookieValue = null;
+                dynamic keepCookieValue = null;
+                dynamic contentEncodingValue = null;
                 dynamic BlackWord = null;
-                int MatchCount = 1;
-                int Match_Type = 1;
-                int BlackWordCount = 14;
-                int Html_Text = 2;
-                dynamic Cookies = null;
+                int saveHtmlJudge = 1;
+                int cookiesJudge = 1;
+                int httpOptionLevel = 14;
+                int stringFormatJudge = 2;
+                dynamic keywordEncodingName = null;
                 int config_Encoding = 2;
-                int AnalysisCookiesOrNot = 1;
+                int domainRealJudge = 1;
                 try
                 {
                     // The site is reduced to its domain so it can be compared with each result's
                     // domain further down.
-                    if (AnalysisCookiesOrNot == 1)
+                    if (domainRealJudge == 1)
                     {
 
                         domain = CrazyRobotTools.Net.GetRealDomain(domain.ToString());
@@ -115,7 +115,7 @@ namespace CR_Plugin
                 Encoding IE = null;
                 if (config_Encoding >= 3)
                 {
-                    IE = System.Text.Encoding.GetEncoding(Cookies.ToString());
+                    IE = System.Text.Encoding.GetEncoding(keywordEncodingName.ToString());
                 }
                 else
                 {
@@ -160,7 +160,7 @@ namespace CR_Plugin
                     try
                     {
                         string check_url = String.Empty;
-                        if (Html_Text > 1)
+                        if (stringFormatJudge > 1)
                         {
                             // The names are field names looked up on this object. Their order must
                             // match the {0} and {1} placeholders in so_url.
@@ -192,45 +192,45 @@ namespace CR_Plugin
                     long ReadHtmlTryTime = 3; //重试次数
                     long HtmlTimeout = 30000; //超时时间
                     string strEncoding = string.Empty;
-                    // BlackWordCount is 14, so every block guarded by "> 13" or lower runs and the
+                    // httpOptionLevel is 14, so every block guarded by "> 13" or lower runs and the
                     // blocks guarded by "> 14" and higher are skipped.
-                    if (BlackWordCount > 3)
+                    if (httpOptionLevel > 3)
                     {
                         strEncoding = (strEncoding == "auto" ? String.Empty : "utf-8".ToString());
                     }
                     bool CompareHtmlTextLength = false;
-                    if (BlackWordCount > 4)
+                    if (httpOptionLevel > 4)
                     {
                         CompareHtmlTextLength = true;
                     }
                     string Referer = string.Empty; //给服务器传递一个引导
-                    if (BlackWordCount > 5)
+                    if (httpOptionLevel > 5)
                     {
                         // The request is sent with the mobile home page as its referer.
                         Referer = baidu_index_url.ToString();
                     }
                     string Accept = string.Empty; //内容接收格式
-                    if (BlackWordCount > 6)
+                    if (httpOptionLevel > 6)
                     {
                         Accept = string.Empty.ToString();
                     }
                     string ContentType = string.Empty; //传送的POST数据的格式
-                    if (BlackWordCount > 7)
+                    if (httpOptionLevel > 7)
                     {
                         ContentType = "zh-CN".ToString();
                     }
                     bool KeepAlive = true; //设置为持久连接
-                    if (BlackWordCount > 8)
+                    if (httpOptionLevel > 8)
                     {
                         KeepAlive = true;
                     }
                     string PostContent = string.Empty; //Post内容
-                    if (BlackWordCount > 9)
+                    if (httpOptionLevel > 9)
                     {
                         PostContent = "".ToString();
                     }
                     string Certificate = string.Empty; //设置身份验证证书文件，如果没有则为空
-                    if (BlackWordCount > 10)
+                    if (httpOptionLevel > 10)
                     {
                         Certificate = @"".ToString();
                         if (Certificate.Trim() != String.Empty)
@@ -240,41 +240,41 @@ namespace CR_Plugin
                     }
                     string Username = string.Empty; //文件验证的用户名
                     string Password = string.Empty; //密码
-                    if (BlackWordCount > 11)
+                    if (httpOptionLevel > 11)
                     {
                         Username = "".ToString();
                         Password = "".ToString();
                     }
                     string WebProxy = string.Empty;
-                    if (BlackWordCount > 13)
+                    if (httpOptionLevel > 13)
                     {
                         WebProxy = user_agent.ToString();
                     }
                     string UserAgent = string.Empty;
-                    if (BlackWordCount > 14)
+                    if (httpOptionLevel > 14)
                     {
                         UserAgent = BlackWord.ToString();
                     }
                     bool ConntentEncoding = false;
-                    if (BlackWordCount > 15)
+                    if (httpOptionLevel > 15)
                     {
-                        ConntentEncoding = ParamsName;
+                        ConntentEncoding = contentEncodingValue;
                     }
                     bool KeepCookie = false;
-                    if (BlackWordCount > 16)
+                    if (httpOptionLevel > 16)
                     {
-                        KeepCookie = CookiesUrl;
+                        KeepCookie = keepCookieValue;
                     }
                     bool SetHeadersAfterCookie = false;
-                    if (BlackWordCount > 17)
+                    if (httpOptionLevel > 17)
                     {
-                        SetHeadersAfterCookie = EncodingName;
+                        SetHeadersAfterCookie = setHeadersAfterCookieValue;
                     }
 
                     CookieContainer cookieContainer = null;
-                    // Match_Type is 1: a cookie container is always used, but the custom header
+                    // cookiesJudge is 1: a cookie container is always used, but the custom header
                     // block below is skipped.
-                    if (Match_Type > 0)
+                    if (cookiesJudge > 0)
                     {
                         // Cookies from the previous page are reused, so all ten requests share one
                         // session.
@@ -288,7 +288,7 @@ namespace CR_Plugin
                         }
                     }
                     Dictionary<string, string> Http_Headers = null;
-                    if (Match_Type > 1)
+                    if (cookiesJudge > 1)
                     {
                         if (Headers != null)
                         {
@@ -348,17 +348,17 @@ namespace CR_Plugin
                             base.WriteError("读取网页" + url + "发生错误", ex.Message);
                         }
                     }
-                    if (MatchCount > 0)
+                    if (saveHtmlJudge > 0)
                     {
                         baidu_check_url_html = HttpReadData;
                     }
-                    if (Match_Type > 0)
+                    if (cookiesJudge > 0)
                     {
                         // Stores the container so the next page's request starts with this page's
                         // cookies.
                         this.cookies = cookieContainer;
                     }
-                    if (Match_Type <= 2 && MyResponseStream != null)
+                    if (cookiesJudge <= 2 && MyResponseStream != null)
                     {
                         MyResponseStream.Close();
                         MyResponseStream.Dispose();
@@ -395,10 +395,10 @@ namespace CR_Plugin
                             }
                             bool goNext = true;
 
-                            // Raise is 2, so goNext stays true and an empty result is logged.
-                            if (Raise > 2)
+                            // goNextJudge is 2, so goNext stays true and an empty result is logged.
+                            if (goNextJudge > 2)
                             {
-                                goNext = EncodingValue;
+                                goNext = goNextValue;
                             }
                             if (checkFor)
                             {
@@ -467,7 +467,7 @@ namespace CR_Plugin
 
                             try
                             {
-                                if (GetEncodingOrNot == 1)
+                                if (itemRealDomainJudge == 1)
                                 {
                                     // Reduces the result URL to its domain, the same way the
                                     // requested site was reduced, so both sides of the check below
@@ -515,9 +515,9 @@ namespace CR_Plugin
                 } while (pager < pagesize);
                 try
                 {
-                    if (Trys == 1)
+                    if (trimJudge == 1)
                     {
-                        if (Encoding_Type > 1)
+                        if (trimCharJudge > 1)
                         {
                             // Splitting on ';' allows several trim characters. Here there is only
                             // "、", so "3、17、" becomes "3、17".
