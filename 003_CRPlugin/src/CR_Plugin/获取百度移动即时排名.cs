@@ -90,7 +90,7 @@ namespace CR_Plugin
                 dynamic setHeadersAfterCookieValue = null;
                 dynamic keepCookieValue = null;
                 dynamic contentEncodingValue = null;
-                dynamic BlackWord = null;
+                dynamic reserved18Value = null;
                 int saveHtmlJudge = 1;
                 int cookiesJudge = 1;
                 int httpOptionLevel = 14;
@@ -198,10 +198,10 @@ namespace CR_Plugin
                     {
                         strEncoding = (strEncoding == "auto" ? String.Empty : "utf-8".ToString());
                     }
-                    bool CompareHtmlTextLength = false;
+                    bool AllowAutoRedirect = false;
                     if (httpOptionLevel > 4)
                     {
-                        CompareHtmlTextLength = true;
+                        AllowAutoRedirect = true;
                     }
                     string Referer = string.Empty; //给服务器传递一个引导
                     if (httpOptionLevel > 5)
@@ -214,10 +214,10 @@ namespace CR_Plugin
                     {
                         Accept = string.Empty.ToString();
                     }
-                    string ContentType = string.Empty; //传送的POST数据的格式
+                    string AcceptLanguage = string.Empty; //接受的语言
                     if (httpOptionLevel > 7)
                     {
-                        ContentType = "zh-CN".ToString();
+                        AcceptLanguage = "zh-CN".ToString();
                     }
                     bool KeepAlive = true; //设置为持久连接
                     if (httpOptionLevel > 8)
@@ -245,15 +245,15 @@ namespace CR_Plugin
                         Username = "".ToString();
                         Password = "".ToString();
                     }
-                    string WebProxy = string.Empty;
+                    string UserAgent = string.Empty;
                     if (httpOptionLevel > 13)
                     {
-                        WebProxy = user_agent.ToString();
+                        UserAgent = user_agent.ToString();
                     }
-                    string UserAgent = string.Empty;
+                    string Reserved18 = string.Empty;
                     if (httpOptionLevel > 14)
                     {
-                        UserAgent = BlackWord.ToString();
+                        Reserved18 = reserved18Value.ToString();
                     }
                     bool ConntentEncoding = false;
                     if (httpOptionLevel > 15)
@@ -297,11 +297,11 @@ namespace CR_Plugin
                     }
                     ///发送Request和接收数据（正式发送请求）
                     string HttpReadData = string.Empty;
-                    string strReadResult = string.Empty;
+                    string strResponseUrl = string.Empty;
                     string strReadCode = "Error";
                     string HttpReadInfo = string.Empty;
                     int RetryNum = 0;
-                    bool data_gzip_Yes = false; //判断是否成功gzip了
+                    bool readSuccess = false; //判断是否读取成功
                     Stream MyResponseStream = null;
                     // Up to three attempts per page. A successful read leaves the loop at once.
                     while (RetryNum < ReadHtmlTryTime)
@@ -309,7 +309,7 @@ namespace CR_Plugin
                         RetryNum++;
                         try
                         {
-                            HttpReadData = CrazyRobotTools.Net.ReadHtmlFromURL(url, HtmlTimeout, cookieContainer, strEncoding, CompareHtmlTextLength, Referer, Accept, ContentType, KeepAlive, out strReadCode, out HttpReadInfo, out strReadResult, PostContent, Certificate, Username, Password, WebProxy, UserAgent, ConntentEncoding, KeepCookie, SetHeadersAfterCookie, Http_Headers, out data_gzip_Yes, out MyResponseStream);
+                            HttpReadData = CrazyRobotTools.Net.ReadHtmlFromURL(url, HtmlTimeout, cookieContainer, strEncoding, AllowAutoRedirect, Referer, Accept, AcceptLanguage, KeepAlive, out strReadCode, out HttpReadInfo, out strResponseUrl, PostContent, Certificate, Username, Password, UserAgent, Reserved18, ConntentEncoding, KeepCookie, SetHeadersAfterCookie, Http_Headers, out readSuccess, out MyResponseStream);
                             break;
                         }
                         catch (System.Net.WebException ex)
