@@ -155,7 +155,7 @@ namespace CR_Plugin
                 {
                     // Converts the zero-based page into a result offset, for example page 3 gives
                     // pn 30.
-                    pn = pager * 10; //第几页实际首条
+                    pn = pager * rn; //第几页实际首条
                     string check_url_before = String.Empty;
                     try
                     {
