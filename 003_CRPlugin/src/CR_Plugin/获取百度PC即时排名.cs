@@ -214,10 +214,10 @@ namespace CR_Plugin
                     }
                     //开始获取或处理URL
                     string http_url = baidu_check_url.ToString();
-                    // Up to 3 attempts per page. 30000 is passed as the delay argument of
+                    // Up to 3 attempts per page. 30000 is passed as the timeout argument of
                     // ReadHtmlFromURL.
                     long http_url_Times = 3;
-                    long http_url_delayed = 30000;
+                    long http_url_timeout = 30000;
                     string http_url_encoding = string.Empty;
                     if (http_option_level > 3)
                     {
@@ -226,10 +226,10 @@ namespace CR_Plugin
                         // path below uses UTF-8 instead of detecting the encoding.
                         http_url_encoding = http_url_encoding == "auto" ? string.Empty : "utf-8";
                     }
-                    bool http_url_noWait = false;
+                    bool http_url_allowRedirect = false;
                     if (http_option_level > 4)
                     {
-                        http_url_noWait = true;
+                        http_url_allowRedirect = true;
                     }
                     string http_url_referer = string.Empty;
                     if (http_option_level > 5)
@@ -242,20 +242,20 @@ namespace CR_Plugin
                     {
                         http_url_cookie_removestr = "";
                     }
-                    string http_url_post_data = string.Empty;
+                    string http_url_acceptLanguage = string.Empty;
                     if (http_option_level > 7)
                     {
-                        http_url_post_data = "";
+                        http_url_acceptLanguage = "";
                     }
-                    bool http_url_buildinBrower = true;
+                    bool http_url_keepAlive = true;
                     if (http_option_level > 8)
                     {
-                        http_url_buildinBrower = true;
+                        http_url_keepAlive = true;
                     }
-                    string http_url_h = string.Empty;
+                    string http_url_post_data = string.Empty;
                     if (http_option_level > 9)
                     {
-                        http_url_h = "";
+                        http_url_post_data = "";
                     }
                     string http_url_hdestype = string.Empty;
                     if (http_option_level > 10)
@@ -314,16 +314,16 @@ namespace CR_Plugin
                             http_url_cookiecontainer = new CookieContainer();
                         }
                     }
-                    Dictionary<string, string> http_url_removeheadervaluetype = null;
+                    Dictionary<string, string> http_url_headers = null;
                     if (cookies_judge > 1)
                     {
                         if (html_remove_headers != null)
                         {
-                            http_url_removeheadervaluetype = html_remove_headers as Dictionary<string, string>;
+                            http_url_headers = html_remove_headers as Dictionary<string, string>;
                         }
                     }
                     string http_url_html = string.Empty;
-                    string http_url_didHTML = string.Empty;
+                    string http_url_responseUrl = string.Empty;
                     string http_url_didResult = "Error";
                     string http_url_didResultMessage = string.Empty;
                     int http_url_url_Times = 0;
@@ -339,13 +339,13 @@ namespace CR_Plugin
                         http_url_url_Times = http_url_url_Times + 1;
                         try
                         {
-                            http_url_html = CrazyRobotTools.Net.ReadHtmlFromURL(http_url, http_url_delayed, http_url_cookiecontainer,
-                              http_url_encoding, http_url_noWait,
-                              http_url_referer, http_url_cookie_removestr, http_url_post_data,
-                              http_url_buildinBrower, out http_url_didResult, out http_url_didResultMessage, out http_url_didHTML, http_url_h, http_url_hdestype,
+                            http_url_html = CrazyRobotTools.Net.ReadHtmlFromURL(http_url, http_url_timeout, http_url_cookiecontainer,
+                              http_url_encoding, http_url_allowRedirect,
+                              http_url_referer, http_url_cookie_removestr, http_url_acceptLanguage,
+                              http_url_keepAlive, out http_url_didResult, out http_url_didResultMessage, out http_url_responseUrl, http_url_post_data, http_url_hdestype,
                               http_url_cookieread, http_url_cookiewrite,
                               http_url_useragent, http_url_reqsetheader, http_url_jump,
-                              http_url_useCookieContainers, http_url_updateCookieContainer, http_url_removeheadervaluetype, out http_url_Success, out http_url_responseStream);
+                              http_url_useCookieContainers, http_url_updateCookieContainer, http_url_headers, out http_url_Success, out http_url_responseStream);
                             break;
                         }
                         catch (System.Net.WebException webex)
