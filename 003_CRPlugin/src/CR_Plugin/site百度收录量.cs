@@ -96,7 +96,7 @@ namespace CR_Plugin
 				{
 					// incoding is empty at this point, so it always becomes "utf-8" and the
 					// encoding is never auto-detected.
-					incoding = incoding == "auto" ? string.Empty : "utf-8".ToString();
+					incoding = incoding == "auto" ? string.Empty : "utf-8";
 				}
 				bool AutoRedirect = false;
 				if (readParamCount > 4)
@@ -111,12 +111,12 @@ namespace CR_Plugin
 				string ContentType = string.Empty;
 				if (readParamCount > 6)
 				{
-					ContentType = @"".ToString();
+					ContentType = @"";
 				}
 				string Accept = string.Empty;
 				if (readParamCount > 7)
 				{
-					Accept = @"".ToString();
+					Accept = @"";
 				}
 				bool KeepAlive = true;
 				if (readParamCount > 8)
@@ -126,12 +126,12 @@ namespace CR_Plugin
 				string postData = string.Empty;
 				if (readParamCount > 9)
 				{
-					postData = @"".ToString();
+					postData = @"";
 				}
 				string Proxy = string.Empty;
 				if (readParamCount > 10)
 				{
-					Proxy = @"".ToString();
+					Proxy = @"";
 					if (Proxy.Trim() != string.Empty)
 					{
 						Proxy = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Proxy);
@@ -141,8 +141,8 @@ namespace CR_Plugin
 				string ReadWriteTimeout = string.Empty;
 				if (readParamCount > 11)
 				{
-					Timeout = @"".ToString();
-					ReadWriteTimeout = @"".ToString();
+					Timeout = @"";
+					ReadWriteTimeout = @"";
 				}
 				string requestUserAgent = string.Empty;
 				if (readParamCount > 13)
@@ -397,11 +397,11 @@ namespace CR_Plugin
 								if ((replaceMode == 3) || (replaceMode == 4 ? replaceRegexFlag == true : false))
 								{
 									RegexOptions replaceOptions = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript;
-									so_count = Regex.Replace(Otemp, @",".ToString(), @"".ToString(), replaceOptions);
+									so_count = Regex.Replace(Otemp, @",", @"", replaceOptions);
 								}
 								else
 								{
-									so_count = Otemp.Replace(@",".ToString(), @"".ToString());
+									so_count = Otemp.Replace(@",", @"");
 								}
 							}
 							catch (Exception ex)

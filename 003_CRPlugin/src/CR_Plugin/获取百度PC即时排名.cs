@@ -134,7 +134,7 @@ namespace CR_Plugin
                 // plain assignment.
                 while (true)
                 {
-                    if ("En".ToString().ToLower() == "en")
+                    if ("En".ToLower() == "en")
                     {
                         // The condition is constant and always true, so the keyword is always
                         // URL-encoded and never decoded.
@@ -424,7 +424,7 @@ namespace CR_Plugin
                                     if (item_parent_dom_judge > 1)
                                     {
                                         CQ wrap_parent_dom = new CQ();
-                                        parent_dom_collection = wrap_parent_dom.Add(parent_dom_collection[Convert.ToInt32(".c-container".ToString())]);
+                                        parent_dom_collection = wrap_parent_dom.Add(parent_dom_collection[Convert.ToInt32(".c-container")]);
                                     }
                                 }
                                 else
@@ -432,7 +432,7 @@ namespace CR_Plugin
                                     new_jquery_dom = CQ.CreateDocument(baidu_check_url_html.ToString());
                                     // Each .c-container is treated as one search result. Its
                                     // position in document order decides its rank.
-                                    parent_dom_collection = new_jquery_dom.Find(".c-container".ToString());
+                                    parent_dom_collection = new_jquery_dom.Find(".c-container");
                                     if (item_parent_dom_judge > 2)
                                     {
                                         CQ wrap_parent_dom = new CQ();
@@ -480,7 +480,7 @@ namespace CR_Plugin
                             // document below.
                             CsQuery.IDomObject parent_dom = item_parent_dom as CsQuery.IDomObject;
                             Type parent_dom_type = parent_dom.GetType();
-                            object parent_dom_innerHTML = parent_dom_type.GetProperty(Convert.ToString("InnerHTML"))
+                            object parent_dom_innerHTML = parent_dom_type.GetProperty("InnerHTML")
                             .GetValue(parent_dom, null);
                             item_parent_dom_html = System.Web.HttpUtility.HtmlDecode(Convert.ToString(parent_dom_innerHTML));
                             // Every result block counts toward the rank, whether or not a URL is
@@ -508,13 +508,13 @@ namespace CR_Plugin
                                         if (item_dom_judge > 1)
                                         {
                                             CQ wrap_jquery_dom = new CQ();
-                                            dom_get_collection = wrap_jquery_dom.Add(dom_get_collection[Convert.ToInt32(".c-showurl".ToString())]);
+                                            dom_get_collection = wrap_jquery_dom.Add(dom_get_collection[Convert.ToInt32(".c-showurl")]);
                                         }
                                     }
                                     else
                                     {
                                         item_get_dom_collection = CQ.CreateDocument(item_parent_dom_html.ToString());
-                                        dom_get_collection = item_get_dom_collection.Find(".c-showurl".ToString());
+                                        dom_get_collection = item_get_dom_collection.Find(".c-showurl");
                                         if (item_dom_judge > 2)
                                         {
                                             CQ wrap_jquery_dom = new CQ();
@@ -549,7 +549,7 @@ namespace CR_Plugin
                                 }
                                 CsQuery.IDomObject target_url = item_dom as CsQuery.IDomObject;
                                 Type target_url_Type = target_url.GetType();
-                                object target_url_content = target_url_Type.GetProperty(Convert.ToString("InnerHTML"))
+                                object target_url_content = target_url_Type.GetProperty("InnerHTML")
                                 .GetValue(target_url, null);
 
                                 item_dom_html = System.Web.HttpUtility.HtmlDecode(Convert.ToString(target_url_content));
@@ -621,7 +621,7 @@ namespace CR_Plugin
                     {
                         // A 500 ms pause between page requests, including after the last page. If
                         // the sleep fails, the whole run stops with false.
-                        Thread.Sleep(Convert.ToInt32(500));
+                        Thread.Sleep(500);
                     }
                     catch (Exception ex)
                     {
@@ -643,7 +643,7 @@ namespace CR_Plugin
                             // The string has no ';', so the split yields one element, "、". The
                             // trim then strips the separator from both ends. For example, "3、15、"
                             // becomes "3、15".
-                            string[] removechar = "、".ToString().Split(new char[] { ';' });
+                            string[] removechar = "、".Split(new char[] { ';' });
                             char[] removestr = new char[removechar.Length];
                             for (int i = 0; i < removechar.Length; i++)
                             {

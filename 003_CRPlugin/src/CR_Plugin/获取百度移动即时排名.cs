@@ -122,7 +122,7 @@ namespace CR_Plugin
                     // config_Encoding is 2, so the keyword is always URL-encoded as UTF-8.
                     IE = System.Text.Encoding.UTF8;
                 }
-                if ("En".ToString().ToLower() == "en")//如果缺省为En
+                if ("En".ToLower() == "en")//如果缺省为En
                 {
                     check_keyword_en = HttpUtility.UrlEncode(check_keyword.ToString(), IE);//对输入内容进行编码与解码
                 }
@@ -164,7 +164,7 @@ namespace CR_Plugin
                         {
                             // The names are field names looked up on this object. Their order must
                             // match the {0} and {1} placeholders in so_url.
-                            String[] keyarr = "check_keyword_en;pn".ToString().Split(new char[] { ';' });
+                            String[] keyarr = "check_keyword_en;pn".Split(new char[] { ';' });
                             string[] keyvalues = new string[keyarr.Length];
                             for (int i = 0; i < keyarr.Length; i++)
                             {
@@ -196,7 +196,7 @@ namespace CR_Plugin
                     // blocks guarded by "> 14" and higher are skipped.
                     if (httpOptionLevel > 3)
                     {
-                        strEncoding = (strEncoding == "auto" ? String.Empty : "utf-8".ToString());
+                        strEncoding = (strEncoding == "auto" ? String.Empty : "utf-8");
                     }
                     bool AllowAutoRedirect = false;
                     if (httpOptionLevel > 4)
@@ -212,12 +212,12 @@ namespace CR_Plugin
                     string Accept = string.Empty; //内容接收格式
                     if (httpOptionLevel > 6)
                     {
-                        Accept = string.Empty.ToString();
+                        Accept = string.Empty;
                     }
                     string AcceptLanguage = string.Empty; //接受的语言
                     if (httpOptionLevel > 7)
                     {
-                        AcceptLanguage = "zh-CN".ToString();
+                        AcceptLanguage = "zh-CN";
                     }
                     bool KeepAlive = true; //设置为持久连接
                     if (httpOptionLevel > 8)
@@ -227,12 +227,12 @@ namespace CR_Plugin
                     string PostContent = string.Empty; //Post内容
                     if (httpOptionLevel > 9)
                     {
-                        PostContent = "".ToString();
+                        PostContent = "";
                     }
                     string Certificate = string.Empty; //设置身份验证证书文件，如果没有则为空
                     if (httpOptionLevel > 10)
                     {
-                        Certificate = @"".ToString();
+                        Certificate = @"";
                         if (Certificate.Trim() != String.Empty)
                         {
                             Certificate = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Certificate);
@@ -242,8 +242,8 @@ namespace CR_Plugin
                     string Password = string.Empty; //密码
                     if (httpOptionLevel > 11)
                     {
-                        Username = "".ToString();
-                        Password = "".ToString();
+                        Username = "";
+                        Password = "";
                     }
                     string UserAgent = string.Empty;
                     if (httpOptionLevel > 13)
@@ -504,7 +504,7 @@ namespace CR_Plugin
                     try
                     {
                         // Waits half a second between page requests.
-                        System.Threading.Thread.Sleep(System.Convert.ToInt32(500));
+                        System.Threading.Thread.Sleep(500);
                     }
                     catch (System.Exception ex)
                     {
@@ -521,7 +521,7 @@ namespace CR_Plugin
                         {
                             // Splitting on ';' allows several trim characters. Here there is only
                             // "、", so "3、17、" becomes "3、17".
-                            String[] Final = "、".ToString().Split(new char[] { ';' });
+                            String[] Final = "、".Split(new char[] { ';' });
                             char[] char_divs = new char[Final.Length];
                             for (int i = 0; i < Final.Length; i++)
                             {
