@@ -280,8 +280,8 @@ namespace CR_Plugin
 						int c_col_count = -1;
 						Regex baiduRegex = null;
 						RegexOptions baiduRegexOptions = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript;
-						bool fi = true;
-						// Only the first match is used. After one pass, fi is false and
+						bool firstPass = true;
+						// Only the first match is used. After one pass, firstPass is false and
 						// c_col_count is 1, so the next pass breaks unless the page matched more
 						// than once, in which case the later match overwrites the earlier one.
 						while (true)
@@ -302,7 +302,7 @@ namespace CR_Plugin
 							{
 								HasLoop = hasLoopValue;
 							}
-							if (fi)
+							if (firstPass)
 							{
 								try
 								{
@@ -319,7 +319,7 @@ namespace CR_Plugin
 									{
 										WriteError(@"AnalyzeText使用正则表达式分析时没有找到任何匹配结果", Convert.ToString(so_count_exp) + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(baidu_check_url_html));
 									}
-									fi = false;
+									firstPass = false;
 									break;
 								}
 								else
@@ -356,14 +356,14 @@ namespace CR_Plugin
 									WriteError(@"AnalyzeText 分析时出错2", ex.Message);
 									return false;
 								}
-								fi = false;
+								firstPass = false;
 							}
 							else
 							{
 								mc = null;
 								c_col_count = -1;
 								baiduRegex = null;
-								fi = false;
+								firstPass = false;
 								break;
 							}
 							bool HtmlToText = false;
