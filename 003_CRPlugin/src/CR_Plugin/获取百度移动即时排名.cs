@@ -431,18 +431,18 @@ namespace CR_Plugin
                             {
                                 try
                                 {
-                                    Match GroupValue = rank_info_match[rank_info_count];
+                                    Match match = rank_info_match[rank_info_count];
                                     rank_info_count++;
                                     // Group 0 is the whole match, so assignment starts at 1.
                                     // Numbered groups have no name, and the empty-name check skips
                                     // them.
-                                    for (int i = 1; i < GroupValue.Groups.Count; i++)
+                                    for (int i = 1; i < match.Groups.Count; i++)
                                     {
                                         string strTempGroupName = rank_info_match_r.GroupNameFromNumber(i).Trim();
                                         if (strTempGroupName != String.Empty)
                                         {
                                             //将相对应的变量进行配对
-                                            this.GetType().GetField(strTempGroupName).SetValue(this, GroupValue.Groups[i].Value);
+                                            this.GetType().GetField(strTempGroupName).SetValue(this, match.Groups[i].Value);
                                         }
                                     }
                                 }
@@ -521,11 +521,11 @@ namespace CR_Plugin
                         {
                             // Splitting on ';' allows several trim characters. Here there is only
                             // "、", so "3、17、" becomes "3、17".
-                            String[] Final = "、".Split(new char[] { ';' });
-                            char[] char_divs = new char[Final.Length];
-                            for (int i = 0; i < Final.Length; i++)
+                            String[] trimTexts = "、".Split(new char[] { ';' });
+                            char[] char_divs = new char[trimTexts.Length];
+                            for (int i = 0; i < trimTexts.Length; i++)
                             {
-                                char_divs[i] = System.Convert.ToChar(Final[i]);
+                                char_divs[i] = System.Convert.ToChar(trimTexts[i]);
                             }
                             check_result = check_result.ToString().Trim(char_divs);
                         }
