@@ -92,20 +92,20 @@ namespace CR_Plugin
                 int is_trim = 1;
                 int trim_mode = 2;
                 dynamic match_options = null;
-                int how_Auto_UTF8_GB2312 = 3;
+                int replaceMode = 3;
                 dynamic Dic_header = null;
                 dynamic postData = null;
                 dynamic method = null;
                 dynamic Cookies_flag = null;
                 dynamic check_encoding = null;
                 int is_check_html = 1;
-                int Cookies_collection = 1;
-                // This value controls which of the top20_kg > N blocks below run. With 14, every
-                // block up to "> 13" runs, so the user agent is set. The blocks at 14 and above
+                int cookieMode = 1;
+                // This value controls which of the readOptionCount > N blocks below run. With 14,
+                // every block up to "> 13" runs, so the user agent is set. The blocks at 14 and above
                 // are skipped, so Accept, isRecvCookie, useSSL and isSendCookie keep their
                 // defaults. Raising it to 15 or more would read check_encoding, Cookies_flag,
                 // method or postData, which are all null here.
-                int top20_kg = 14;
+                int readOptionCount = 14;
 
                 // The output fields are reset on every run, so a failed or unmatched lookup yields
                 // empty strings instead of counts left over from a previous run.
@@ -121,51 +121,51 @@ namespace CR_Plugin
                 check_url = "https://sdk.5118.com/api/PopupSeoDataForSeoWhy?url=" + check_domain;
                 String url = check_url.ToString();
 
-                // Despite its name, timeSpan is the maximum number of read attempts. timeOut is in
-                // milliseconds, so 30000 is 30 seconds.
-                long timeSpan = 3;//最大尝试次数
+                // maxAttempts is the maximum number of read attempts. timeOut is in milliseconds, so
+                // 30000 is 30 seconds.
+                long maxAttempts = 3;//最大尝试次数
                 long timeOut = 30000; //超时时间
 
                 String responseEncodeName = String.Empty;
-                if (top20_kg > 3)
+                if (readOptionCount > 3)
                 {
                     responseEncodeName = (responseEncodeName == "auto") ? String.Empty : "utf-8".ToString();
                 }
 
-                Boolean boolIgnoreCertificateCheckFailure = false;
+                Boolean allowAutoRedirect = false;
 
                 String refer_header = String.Empty;
-                if (top20_kg > 5)
+                if (readOptionCount > 5)
                 {
                     refer_header = "".ToString();
                 }
 
                 String cookie_header = String.Empty;
-                if (top20_kg > 6)
+                if (readOptionCount > 6)
                 {
                     cookie_header = "".ToString();
                 }
 
-                String Connection_header = String.Empty;
-                if (top20_kg > 7)
+                String acceptLanguage = String.Empty;
+                if (readOptionCount > 7)
                 {
-                    Connection_header = "".ToString();
+                    acceptLanguage = "".ToString();
                 }
 
                 Boolean useKeepAlive = true;
-                if (top20_kg > 8)
+                if (readOptionCount > 8)
                 {
                     useKeepAlive = true;
                 }
 
                 String responseURI = String.Empty;
-                if (top20_kg > 9)
+                if (readOptionCount > 9)
                 {
                     responseURI = "".ToString();
                 }
 
                 String RecvFileFullPath = String.Empty;
-                if (top20_kg > 10)
+                if (readOptionCount > 10)
                 {
                     RecvFileFullPath = "".ToString();
                     if (RecvFileFullPath.Trim() != String.Empty)
@@ -177,7 +177,7 @@ namespace CR_Plugin
 
                 String ProxyServer = String.Empty;
                 String UserPw = String.Empty;
-                if (top20_kg > 11)
+                if (readOptionCount > 11)
                 {
                     ProxyServer = "".ToString();
                     UserPw = "".ToString();
@@ -185,39 +185,39 @@ namespace CR_Plugin
                 }
 
                 String userAgent = String.Empty;
-                if (top20_kg > 13)
+                if (readOptionCount > 13)
                 {
                     userAgent = UserAgent.ToString();
                 }
 
                 String Accept = String.Empty;
-                if (top20_kg > 14)
+                if (readOptionCount > 14)
                 {
                     Accept = check_encoding.ToString();
                 }
 
                 Boolean isRecvCookie = false;
-                if (top20_kg > 15)
+                if (readOptionCount > 15)
                 {
                     isRecvCookie = Cookies_flag;
                 }
 
                 Boolean useSSL = false;
-                if (top20_kg > 16)
+                if (readOptionCount > 16)
                 {
                     useSSL = method;
 
                 }
 
                 Boolean isSendCookie = false;
-                if (top20_kg > 17)
+                if (readOptionCount > 17)
                 {
                     isSendCookie = postData;
 
                 }
 
                 CookieContainer AssistantCookieContainer = null;
-                if (Cookies_collection > 0)
+                if (cookieMode > 0)
                 {
                     if (cookies != null)
                     {
@@ -231,7 +231,7 @@ namespace CR_Plugin
                 }
 
                 Dictionary<string, string> Dic = null;
-                if (Cookies_collection > 1)
+                if (cookieMode > 1)
                 {
                     if (Dic_header != null)
                     {
@@ -244,31 +244,31 @@ namespace CR_Plugin
 
                 #region 网页读取
                 String html = String.Empty;
-                String html_title = String.Empty;
-                String errorstatus = "Error";
-                String encodingName = String.Empty;
-                Int32 isRetry2 = 0;
+                String responseUrl = String.Empty;
+                String status = "Error";
+                String statusDescription = String.Empty;
+                Int32 attempt = 0;
                 Boolean success = false;
-                Stream FileDictionary = null;
+                Stream responseStream = null;
                 //允许失败后重新尝试三次
-                while (isRetry2 < timeSpan)
+                while (attempt < maxAttempts)
                 {
-                    isRetry2++;
+                    attempt++;
                     try
                     {
                         html = CrazyRobotTools.Net.ReadHtmlFromURL(url,timeOut, 
                                                           AssistantCookieContainer,
                                                           responseEncodeName,
-                                                          boolIgnoreCertificateCheckFailure,
+                                                          allowAutoRedirect,
                                                           refer_header,cookie_header,
-                                                          Connection_header,useKeepAlive,
-                                                          out errorstatus,out encodingName,
-                                                          out html_title,responseURI,
+                                                          acceptLanguage,useKeepAlive,
+                                                          out status,out statusDescription,
+                                                          out responseUrl,responseURI,
                                                           RecvFileFullPath,ProxyServer,
                                                           UserPw,userAgent,
                                                           Accept,isRecvCookie,
                                                           useSSL,isSendCookie,Dic,
-                                                          out success,out FileDictionary);//读取远程资源
+                                                          out success,out responseStream);//读取远程资源
                         break;
                     }
                     catch (WebException ex)
@@ -277,13 +277,13 @@ namespace CR_Plugin
                         if (ex.Response != null)
                         {
                             HttpWebResponse errorResponse = ex.Response as HttpWebResponse;
-                            // errorstatus holds the HttpStatusCode name, for example "NotFound",
+                            // status holds the HttpStatusCode name, for example "NotFound",
                             // so the later "ok" comparison only passes for a 200 reply.
-                            errorstatus = ((HttpWebResponse)errorResponse).StatusCode.ToString();
+                            status = errorResponse.StatusCode.ToString();
                             MemoryStream gizpStream = CrazyRobotTools.GZip.GetGzipStream(errorResponse);
                             Encoding charEncoding = null;
                             // An empty encoding name means the charset is detected from the body.
-                            // Here responseEncodeName is "utf-8", because top20_kg is greater than
+                            // Here responseEncodeName is "utf-8", because readOptionCount is greater than
                             // 3, so GetEncoding is used.
                             if (responseEncodeName == string.Empty)
                             {
@@ -301,7 +301,7 @@ namespace CR_Plugin
                         }
                         else
                         {
-                            errorstatus = ex.Status.ToString();
+                            status = ex.Status.ToString();
                         }
 
                     }
@@ -321,35 +321,35 @@ namespace CR_Plugin
                 
                 // The cookie container is kept in a field, so cookies received in this run are
                 // sent again the next time Process runs on the same instance.
-                if (Cookies_collection > 0)
+                if (cookieMode > 0)
                 {
                     cookies = AssistantCookieContainer;
                 }
 
-                // The received file stream, if any, is closed here. Cookies_collection is 1, so
+                // The response stream, if any, is closed here. cookieMode is 1, so
                 // this always applies.
-                if (Cookies_collection <= 2 && FileDictionary != null)
+                if (cookieMode <= 2 && responseStream != null)
                 {
-                    FileDictionary.Close();
-                    FileDictionary.Dispose();
+                    responseStream.Close();
+                    responseStream.Dispose();
                 }
 
                 #endregion
 
                 // Parsing only happens when the status text equals "ok" without regard to case.
                 // Any other status falls straight through to writing empty outputs.
-                if (errorstatus.ToLower() == "ok")
+                if (status.ToLower() == "ok")
                 {
                     #region 下列处理指链接html 字符串
                     // 替换 \ 为空
                     try
                     {
                         String temp1 = check_html.ToString();
-                        // With how_Auto_UTF8_GB2312 set to 3, the regex path always runs. The
+                        // With replaceMode set to 3, the regex path always runs. The
                         // pattern "\\\\" in regex syntax matches a single backslash, so every
                         // backslash is removed. The plain Replace branch would instead look for
                         // two backslashes in a row.
-                        if (how_Auto_UTF8_GB2312 == 3 || (how_Auto_UTF8_GB2312 == 4 && match_options == true))
+                        if (replaceMode == 3 || (replaceMode == 4 && match_options == true))
                         {
                             RegexOptions replaceOptions = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript;
                             check_html = Regex.Replace(temp1, "\\\\".ToString(), "".ToString(), replaceOptions);
@@ -407,7 +407,7 @@ namespace CR_Plugin
                     int index = -1;
                     Regex rx = null;
                     RegexOptions regexoptions = RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript ;
-                    bool recom = true;
+                    bool firstPass = true;
                     while (true)
                     {
                         try
@@ -431,7 +431,7 @@ namespace CR_Plugin
                             try_pattern = match_exp;
                         }
 
-                        if (recom)
+                        if (firstPass)
                         {
                             try
                             {
@@ -453,14 +453,14 @@ namespace CR_Plugin
                                     WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", Convert.ToString(top20_exp) + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(check_html));
                                 }
 
-                                recom = false;
+                                firstPass = false;
                                 break;
                             }
 
                             index = 0;
                         }
 
-                        // Only the first match is used, because recom is cleared after the first
+                        // Only the first match is used, because firstPass is cleared after the first
                         // pass and index then passes Count. A second match in the reply is never
                         // read.
                         if (matches == null || index >= matches.Count)
@@ -494,7 +494,7 @@ namespace CR_Plugin
                             return false;
                         }
 
-                        recom = false;
+                        firstPass = false;
                     }
                     #endregion
                 }
