@@ -46,17 +46,17 @@ namespace CR_Plugin
 
 				dynamic readcookies_forreturn = null;
 				dynamic saveCookies_forsave = null;
-				int setreturntype_int = 1;
+				int clearOptionCount = 1;
 				dynamic setcookies_forindex = null;
-				int inAddHeaders_repeat = 2;
+				int analyzeOptionCount = 2;
 				dynamic finalbodyhex = null;
 				dynamic finalbody = null;
 				dynamic finalheader = null;
 				dynamic finaldesc = null;
 				dynamic finalstatus = null;
 
-				int ret_convert_bytes = 1;
-				int returnoption = 1;
+				int indexOutCount = 1;
+				int cookieMode = 1;
 				int psizegetintvalue = 14;
 				this.UserAgent = "Mozilla/5.0 (Windows NT 10.0; WOW64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/63.0.3239.132 Safari/537.36";
 				try
@@ -100,20 +100,20 @@ namespace CR_Plugin
 				{
 					boolAllowAutoRedirect = true; //自动跟踪跳转
 				}
-				string payload = string.Empty;
+				string referer = string.Empty;
 				if (psizegetintvalue > 5)
 				{
-					payload = check_url.ToString(); //Post提交数据
+					referer = check_url.ToString(); //Referer来源地址
 				}
-				string referer = string.Empty;
+				string reserved7 = string.Empty;
 				if (psizegetintvalue > 6)
 				{
-					referer = "".ToString(); //Referer来源地址
+					reserved7 = "".ToString();
 				}
-				string xRequestedWith = string.Empty;
+				string acceptLanguage = string.Empty;
 				if (psizegetintvalue > 7)
 				{
-					xRequestedWith = "".ToString(); //xml http request
+					acceptLanguage = "".ToString(); //Accept-Language
 				}
 				bool boolKeepAlive = true;
 				if (psizegetintvalue > 8)
@@ -168,7 +168,7 @@ namespace CR_Plugin
 					IgnoreHttpError = finalbody; //忽略错误
 				}
 				CookieContainer mycookies = null;
-				if (returnoption > 0)
+				if (cookieMode > 0)
 				{
 					if (cookies != null)
 					{
@@ -182,7 +182,7 @@ namespace CR_Plugin
 					}
 				}
 				Dictionary<string, string> inAddHeaders_val = null;
-				if (returnoption > 1)
+				if (cookieMode > 1)
 				{
 					if (finalbodyhex != null)
 					{
@@ -192,12 +192,12 @@ namespace CR_Plugin
 
 
 				string returnStr = string.Empty;
-				string returnHeaders = string.Empty;
-				string returnStatusDescription = "Error";
-				string returnStatus = string.Empty;
+				string returnUrl = string.Empty;
+				string returnStatus = "Error";
+				string returnStatusDescription = string.Empty;
 				int reTryTime = 0;
 				bool okValue = false;
-				Stream PostDataStream = null;
+				Stream responseStream = null;
 
 				// The request is tried at most three times. A successful read breaks out at once,
 				// and each failure is logged and retried.
@@ -211,23 +211,23 @@ namespace CR_Plugin
 					reTryTime++;
 					try
 					{
-						returnStr = Net.ReadHtmlFromURL(webUrl,TimeOut, mycookies, strResponseEncoding, boolAllowAutoRedirect, payload, referer, xRequestedWith,
-						 boolKeepAlive, out returnStatusDescription, out returnStatus, out returnHeaders, proxy, saveFile,
+						returnStr = Net.ReadHtmlFromURL(webUrl,TimeOut, mycookies, strResponseEncoding, boolAllowAutoRedirect, referer, reserved7, acceptLanguage,
+						 boolKeepAlive, out returnStatus, out returnStatusDescription, out returnUrl, proxy, saveFile,
 						 username, password,
 						  UserAgent, contentType, YouShowMeBody, HtmlToText,
-						  IgnoreHttpError, inAddHeaders_val, out okValue, out PostDataStream);
+						  IgnoreHttpError, inAddHeaders_val, out okValue, out responseStream);
 						break;
 					}
 					catch (WebException webex)
 					{
 						WriteError("读取网页" + webUrl + "发生错误", webex.Message);
 						// On an HTTP error response the body is still read, but
-						// returnStatusDescription becomes the status code name, such as
+						// returnStatus becomes the status code name, such as
 						// "NotFound". The "ok" test later then skips parsing.
 						if (webex.Response != null)
 						{
 							HttpWebResponse webresponse = webex.Response as HttpWebResponse;
-							returnStatusDescription = webresponse.StatusCode.ToString();
+							returnStatus = webresponse.StatusCode.ToString();
 							Stream content = GZip.GetGzipStream(webresponse);
 							Encoding encoding = null;
 							if (strResponseEncoding == string.Empty)
@@ -243,7 +243,7 @@ namespace CR_Plugin
 						}
 						else
 						{
-							returnStatusDescription = webex.Status.ToString();
+							returnStatus = webex.Status.ToString();
 						}
 					}
 					catch (Exception ex)
@@ -251,20 +251,20 @@ namespace CR_Plugin
 						WriteError("读取网页" + webUrl + "发生错误", ex.Message);
 					}
 				}
-				if (returnoption > 0)
+				if (cookieMode > 0)
 				{
 					check_html = returnStr;
 				}
-				if (returnoption > 0)
+				if (cookieMode > 0)
 				{
 					cookies = mycookies;
 				}
-				if (returnoption <= 2)
+				if (cookieMode <= 2)
 				{
-				if (PostDataStream != null)
+				if (responseStream != null)
 				{
-					PostDataStream.Close();
-					PostDataStream.Dispose();
+					responseStream.Close();
+					responseStream.Dispose();
 				}
 				}
 
@@ -272,7 +272,7 @@ namespace CR_Plugin
 
 				// Parsing happens only for a response whose status reads "OK" in any case. Any
 				// other status leaves all six outputs empty.
-				if (returnStatusDescription.ToLower() == "ok")
+				if (returnStatus.ToLower() == "ok")
 				{
 					// The page can come back with status OK and still carry this failure text, so
 					// it is checked separately before matching.
@@ -283,13 +283,13 @@ namespace CR_Plugin
 						int match_idx = -1;
 						Regex myregexp = null;
 						RegexOptions regOption = (RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript);
-						bool boolPreFetch = true;
+						bool firstLoop = true;
 						// Each pass takes one match. The first pass runs Matches once, and later
 						// passes step match_idx forward until the collection is used up. No match
 						// at all leaves every output as an empty string.
 						while (true)
 						{
-						    if (ret_convert_bytes > 0)
+						    if (indexOutCount > 0)
                             {
 								isnum = 0;
 							}
@@ -302,14 +302,14 @@ namespace CR_Plugin
 								WriteError("AnalyzeText 分析时出错(new Regex)", ex.Message + "\r\n\r\n" + "" + Convert.ToString(check_html));
 								return false;
 							}
-							bool boolgetnext = true;
-							if (inAddHeaders_repeat > 2)
+							bool reportNoMatch = true;
+							if (analyzeOptionCount > 2)
 							{
-								// inAddHeaders_repeat is 2, so boolgetnext stays true and a null
+								// analyzeOptionCount is 2, so reportNoMatch stays true and a null
 								// collection is always reported.
-								boolgetnext = setcookies_forindex;
+								reportNoMatch = setcookies_forindex;
 							}
-							if (boolPreFetch)
+							if (firstLoop)
 							{
 								try
 								{
@@ -322,15 +322,15 @@ namespace CR_Plugin
 								}
 								if (tempmc == null)
 								{
-									if (boolgetnext)
+									if (reportNoMatch)
 									{
 										WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果", Convert.ToString(domain_extime_values_exp) + "\r\n-------------------------------------------------------\r\n" + Convert.ToString(check_html));
 									}
-									boolPreFetch = false;
+									firstLoop = false;
 									break;
 								}
 								match_idx = 0;
-								if (ret_convert_bytes > 0)
+								if (indexOutCount > 0)
                                 {
 									isnum = 1;
 								}
@@ -356,7 +356,7 @@ namespace CR_Plugin
 											this.GetType().GetField(gname).SetValue(this, m.Groups[ii].Value);
 										}
 									}
-									if (ret_convert_bytes > 1)
+									if (indexOutCount > 1)
                                     {
 										string mvalue = m.Value;
 									}
@@ -366,44 +366,44 @@ namespace CR_Plugin
 									WriteError("AnalyzeText 分析时出错2", ex.Message);
 									return false;
 								}
-								if (ret_convert_bytes > 0)
+								if (indexOutCount > 0)
                                 {
 									isnum = match_idx;
 								}
-								boolPreFetch = false;
+								firstLoop = false;
 							}
 							else
 							{
-								if (ret_convert_bytes > 0)
+								if (indexOutCount > 0)
                                 {
 									isnum = match_idx;
 								}
 								tempmc = null;
 								match_idx = -1;
 								myregexp = null;
-								boolPreFetch = false;
+								firstLoop = false;
 								break;
 							}
 
-							bool titles_value_convert_bytes = false;
-							// setreturntype_int is 1, so the ClearHtml branch runs with
+							bool nohtml = false;
+							// clearOptionCount is 1, so the ClearHtml branch runs with
 							// IgnoreDomDtd true, and HtmlStripTags is not used.
-							if (setreturntype_int > 1)
+							if (clearOptionCount > 1)
 							{
-								titles_value_convert_bytes = saveCookies_forsave;
+								nohtml = saveCookies_forsave;
 							}
 
 
 
 							bool IgnoreDomDtd = true;
-							if (setreturntype_int > 2)
+							if (clearOptionCount > 2)
 							{
 								IgnoreDomDtd = readcookies_forreturn;
 							}
 							// domain_extime_values holds the text of the current match, set by
 							// reflection above.
 							string domain_extime_text = domain_extime_values.ToString();
-							if (titles_value_convert_bytes)
+							if (nohtml)
 							{
 								domain_extime_text = ClearHtml.ClearHtmlClass.HtmlStripTags(domain_extime_text, true, true, IgnoreDomDtd);
 								domain_extime_values = domain_extime_text;
