@@ -82,11 +82,11 @@ namespace CR_Plugin
                 long TryTimes;
                 long _timeout;
                 string Encode;
-                bool isHttpsAutomatically;
+                bool allowAutoRedirect;
                 string Referer;
                 string Method;
-                string PostData;
-                bool MonitorCode;
+                string acceptLanguage;
+                bool keepAlive;
                 string X_Real_IP;
                 string addMicrosecond;
                 string CustomerAccept;
@@ -130,10 +130,10 @@ namespace CR_Plugin
                     // decoding instead of detecting it from the page.
                     Encode = (Encode == "auto" ? string.Empty : "utf-8".ToString());
                 }
-                isHttpsAutomatically = false;
+                allowAutoRedirect = false;
                 if (readOptionCount > 4)
                 {
-                    isHttpsAutomatically = true;
+                    allowAutoRedirect = true;
                 }
                 Referer = string.Empty;
                 if (readOptionCount > 5)
@@ -146,15 +146,15 @@ namespace CR_Plugin
                 {
                     Method = "".ToString();
                 }
-                PostData = string.Empty;
+                acceptLanguage = string.Empty;
                 if (readOptionCount > 7)
                 {
-                    PostData = "".ToString();
+                    acceptLanguage = "".ToString();
                 }
-                MonitorCode = true;
+                keepAlive = true;
                 if (readOptionCount > 8)
                 {
-                    MonitorCode = true;
+                    keepAlive = true;
                 }
                 X_Real_IP = string.Empty;
                 if (readOptionCount > 9)
@@ -228,20 +228,20 @@ namespace CR_Plugin
                     }
                 }
                 string responseText = string.Empty;
-                string status_code = string.Empty;
+                string responseUrl = string.Empty;
                 string status = "Error";
-                string location = string.Empty;
-                int EndNum = 0;
-                bool isTryed = false;
-                System.IO.Stream vgm = null;
+                string statusDescription = string.Empty;
+                int attempt = 0;
+                bool success = false;
+                System.IO.Stream responseStream = null;
                 // The request is tried at most TryTimes (3) times. A successful read breaks out at
                 // once. A failure is logged and the loop tries again.
-                while (EndNum < TryTimes)
+                while (attempt < TryTimes)
                 {
-                    EndNum++;
+                    attempt++;
                     try
                     {
-                        responseText = CrazyRobotTools.Net.ReadHtmlFromURL(url, _timeout, cookieCode, Encode, isHttpsAutomatically, Referer, Method, PostData, MonitorCode, out status, out location, out status_code, X_Real_IP, addMicrosecond, CustomerAccept, CustomerContentType, userAgentText, setReferer_patch, CookieIsUseGlobal, setCookieMode, isClearJsAndCss, dictionaty, out isTryed, out vgm);
+                        responseText = CrazyRobotTools.Net.ReadHtmlFromURL(url, _timeout, cookieCode, Encode, allowAutoRedirect, Referer, Method, acceptLanguage, keepAlive, out status, out statusDescription, out responseUrl, X_Real_IP, addMicrosecond, CustomerAccept, CustomerContentType, userAgentText, setReferer_patch, CookieIsUseGlobal, setCookieMode, isClearJsAndCss, dictionaty, out success, out responseStream);
 
                         break; //正确返回后直接结束循环
                     }
@@ -288,10 +288,10 @@ namespace CR_Plugin
                 }
                 // The stream handed back by ReadHtmlFromURL is closed here after the HTML has been
                 // copied into check_html.
-                if (cookieOptionCount <= 2 && vgm != null)
+                if (cookieOptionCount <= 2 && responseStream != null)
                 {
-                    vgm.Close();
-                    vgm.Dispose();
+                    responseStream.Close();
+                    responseStream.Dispose();
                 }
                 // Parsing happens only when the last attempt reported "ok", compared
                 // case-insensitively. HttpStatusCode.OK renders as "OK".
