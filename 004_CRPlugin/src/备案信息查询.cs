@@ -100,15 +100,15 @@ namespace CR_Plugin
 				{
 					内容开始处 = "".ToString();
 				}
-				string 内容结束处 = string.Empty;
+				string 接受语言 = string.Empty;
 				if (参数个数 > 7)
 				{
-					内容结束处 = "".ToString();
+					接受语言 = "".ToString();
 				}
-				bool 忽略HTML标记 = true;
+				bool 保持连接 = true;
 				if (参数个数 > 8)
 				{
-					忽略HTML标记 = true;
+					保持连接 = true;
 				}
 				string 代理服务器地址 = string.Empty;
 				if (参数个数 > 9)
@@ -179,9 +179,9 @@ namespace CR_Plugin
 					}
 				}
 				string 返回页面 = string.Empty;
-				string 状态数据 = string.Empty;
-				string 状态描述 = "Error";
-				string 页面编码 = string.Empty;
+				string 响应地址 = string.Empty;
+				string 返回状态 = "Error";
+				string 状态描述 = string.Empty;
 				int 尝试次数 = 0;
 				bool 读取标志 = false;
 				System.IO.Stream 响应流 = null;
@@ -193,7 +193,7 @@ namespace CR_Plugin
 					尝试次数++;
 					try
 					{
-						返回页面 = CrazyRobotTools.Net.ReadHtmlFromURL(check_url, 连接超时, cookies_container, 返回页面编码, 允许自动转向, 来源地址, 内容开始处, 内容结束处, 忽略HTML标记, out 状态描述, out 页面编码, out 状态数据, 代理服务器地址, 要写入的文件全路径, 代理用户名, 代理用户密码, User_Agent, 页面语言, 保存帐户信息, 自动搜索登录表单并登录, 内容是Html格式, table, out 读取标志, out 响应流);
+						返回页面 = CrazyRobotTools.Net.ReadHtmlFromURL(check_url, 连接超时, cookies_container, 返回页面编码, 允许自动转向, 来源地址, 内容开始处, 接受语言, 保持连接, out 返回状态, out 状态描述, out 响应地址, 代理服务器地址, 要写入的文件全路径, 代理用户名, 代理用户密码, User_Agent, 页面语言, 保存帐户信息, 自动搜索登录表单并登录, 内容是Html格式, table, out 读取标志, out 响应流);
 						break;
 					}
 					catch (System.Net.WebException webEx)
@@ -202,7 +202,7 @@ namespace CR_Plugin
 						if (webEx.Response != null)
 						{
 							System.Net.HttpWebResponse httpResponse = webEx.Response as System.Net.HttpWebResponse;
-							状态描述 = httpResponse.StatusCode.ToString();
+							返回状态 = httpResponse.StatusCode.ToString();
 							var stream = CrazyRobotTools.GZip.GetGzipStream(httpResponse);
 							System.Text.Encoding encoding;
 							if (返回页面编码 == string.Empty)
@@ -218,7 +218,7 @@ namespace CR_Plugin
 						}
 						else
 						{
-							状态描述 = webEx.Status.ToString();
+							返回状态 = webEx.Status.ToString();
 						}
 					}
 					catch (Exception ex)
@@ -245,7 +245,7 @@ namespace CR_Plugin
 				}
 				// The page is parsed only when the last attempt reported "ok"; any other status
 				// leaves the failure text in all outputs.
-				if (状态描述.ToLower() == "ok")
+				if (返回状态.ToLower() == "ok")
 				{
 					domain_exp = "<span>主办单位名称</span><p>(?<main_company>[\\S|\\s]*?)<a[^>]*?>使用高级查询纠正信息</a>[\\S|\\s]*?<span>主办单位性质</span><p><strong class=\"fl fwnone\">(?<main_property>[\\S|\\s]*?)</strong></p>[\\S|\\s]*?<span>网站备案/许可证号</span><p><font>(?<main_filing>[\\S|\\s]*?)</font>[\\S|\\s]*?<span>网站名称</span><p>(?<domain_name>[\\S|\\s]*?)</p>[\\S|\\s]*?span>网站首页网址</span><p class=\"Wzno\">(?<domain_url>[\\S|\\s]*?)</p>";
 					System.Text.RegularExpressions.MatchCollection matches = null;
