@@ -54,16 +54,16 @@ namespace CR_Plugin
                 dynamic _PluralityMatchstr = null;
                 dynamic _PluralityMatch = null;
                 var _PluralityMatches = 1;
-                dynamic _PluralityTopixs = null;
-                var _WhileParameterValue = 2;
+                dynamic reportNoMatchOption = null;
+                var analyzeMode = 2;
                 dynamic _PluralityMatches2str = null;
                 dynamic _PluralityMatch2str = null;
                 dynamic _PluralityMatch2strs = null;
                 dynamic _PluralityMatch2strss = null;
                 dynamic _PluralityHost = null;
-                var analyzetSite = 1;
-                var _Cookies = 1;
-                const int _GoalSite = 14;
+                var saveHtml = 1;
+                var cookieMode = 1;
+                const int readOptionCount = 14;
                 UserAgent = "Mozilla/5.0 (Windows NT 10.0; WOW64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/63.0.3239.132 Safari/537.36";
 
                 try
@@ -108,54 +108,54 @@ namespace CR_Plugin
                 var tryCount = 3;
                 var timeout = 30000;
                 var encoding = _Nothing;
-                // _GoalSite is the constant 14, so every block guarded by "> 3" through "> 13"
-                // runs and those from "> 14" upward never do. Raising it turns on host, KeepAlive,
-                // redirect and buffering, which read variables that are still null.
-                if (_GoalSite > 3)
+                // readOptionCount is the constant 14, so every block guarded by "> 3" through "> 13"
+                // runs and those from "> 14" upward never do. Raising it turns on reserved18 to
+                // reserved21, which read variables that are still null.
+                if (readOptionCount > 3)
                 {
                     // encoding starts as "" and never equals "auto", so it always becomes "utf-8".
                     encoding = (encoding == _Automatic ? _Nothing : _UTF8.ToString());
                 }
 
-                var closeKeepAlive = false;
-                if (_GoalSite > 4)
+                var autoRedirect = false;
+                if (readOptionCount > 4)
                 {
-                    closeKeepAlive = true;
-                }
-
-                var cookie = _Noneobject;
-                if (_GoalSite > 5)
-                {
-                    // The cookie argument receives the lookup URL, not a cookie string.
-                    cookie = check_url1.ToString();
-                }
-
-                var useragent = _Nothing;
-                if (_GoalSite > 6)
-                {
-                    useragent = (_Nothing).ToString();
+                    autoRedirect = true;
                 }
 
                 var referer = _Noneobject;
-                if (_GoalSite > 7)
+                if (readOptionCount > 5)
                 {
-                    referer = (_Nothing).ToString();
+                    // The lookup page is sent as its own Referer.
+                    referer = check_url1.ToString();
                 }
 
-                var followLocation = true;
-                if (_GoalSite > 8)
+                var reserved7 = _Nothing;
+                if (readOptionCount > 6)
                 {
-                    followLocation = true;
+                    reserved7 = (_Nothing).ToString();
+                }
+
+                var acceptLanguage = _Noneobject;
+                if (readOptionCount > 7)
+                {
+                    acceptLanguage = (_Nothing).ToString();
+                }
+
+                var keepAlive = true;
+                if (readOptionCount > 8)
+                {
+                    keepAlive = true;
                 }
 
                 var proxy = _Nothing;
-                if (_GoalSite > 9)
+                if (readOptionCount > 9)
                 {
                     proxy = (_Nothing).ToString();
                 }
 
                 var savePack = _Nothing;
-                if (_GoalSite > 10)
+                if (readOptionCount > 10)
                 {
                     savePack = (_Nothing).ToString();
                     if (!string.IsNullOrWhiteSpace(savePack))
@@ -166,48 +166,48 @@ namespace CR_Plugin
 
                 var username = _Noneobject;
                 var password = _Noneobject;
-                if (_GoalSite > 11)
+                if (readOptionCount > 11)
                 {
                     username = (_Nothing).ToString();
                     password = (_Nothing).ToString();
                 }
 
-                var accept = _Nothing;
-                if (_GoalSite > 13)
+                var userAgent = _Nothing;
+                if (readOptionCount > 13)
                 {
-                    // The accept argument is filled with the browser user-agent string.
-                    accept = (UserAgent).ToString();
+                    // The fixed browser user agent set above is passed through here.
+                    userAgent = (UserAgent).ToString();
                 }
 
-                var host = _Noneobject;
-                if (_GoalSite > 14)
+                var reserved18 = _Noneobject;
+                if (readOptionCount > 14)
                 {
-                    host = (_PluralityHost).ToString();
+                    reserved18 = (_PluralityHost).ToString();
                 }
 
-                var KeepAlive = false;
-                if (_GoalSite > 15)
+                var reserved19 = false;
+                if (readOptionCount > 15)
                 {
-                    KeepAlive = _PluralityMatch2strss;
+                    reserved19 = _PluralityMatch2strss;
                 }
 
-                var allowAutoRedirect = false;
-                if (_GoalSite > 16)
+                var reserved20 = false;
+                if (readOptionCount > 16)
                 {
-                    allowAutoRedirect = _PluralityMatch2strs;
+                    reserved20 = _PluralityMatch2strs;
                 }
 
-                var AllowReadStreamBuffering = false;
-                if (_GoalSite > 17)
+                var reserved21 = false;
+                if (readOptionCount > 17)
                 {
-                    AllowReadStreamBuffering = _PluralityMatch2str;
+                    reserved21 = _PluralityMatch2str;
                 }
 
                 var cookieContainer = default(CookieContainer);
-                // _Cookies is 1, so a container is always present. It is kept in the cookies field
+                // cookieMode is 1, so a container is always present. It is kept in the cookies field
                 // after the request, so a later run on the same instance reuses the cookies the
                 // site set.
-                if (_Cookies > 0)
+                if (cookieMode > 0)
                 {
                     if ((cookies != null))
                     {
@@ -221,8 +221,8 @@ namespace CR_Plugin
                 }
 
                 var header = default(Dictionary<string, string>);
-                // With _Cookies at 1, this block is skipped and no extra headers are passed.
-                if (_Cookies > 1)
+                // With cookieMode at 1, this block is skipped and no extra headers are passed.
+                if (cookieMode > 1)
                 {
                     if ((_PluralityMatches2str != null))
                     {
@@ -235,11 +235,11 @@ namespace CR_Plugin
                 #region 变量
 
                 var html = string.Empty;
-                var contentType = string.Empty;
+                var responseUrl = string.Empty;
                 var outstatus = "Error";
-                var Message = string.Empty;
+                var statusDescription = string.Empty;
                 var times = 0;
-                var isTrytingdown = false;
+                var success = false;
                 Stream responseStream = null;
 
                 #endregion
@@ -253,11 +253,11 @@ namespace CR_Plugin
 
                     try
                     {
-                        html = Net.ReadHtmlFromURL(url, timeout, cookieContainer, encoding, closeKeepAlive,
-                            cookie, useragent, referer, followLocation, out outstatus, out Message,
-                            out contentType, proxy, savePack, username, password, accept, host,
-                            KeepAlive, allowAutoRedirect, AllowReadStreamBuffering, header,
-                            out isTrytingdown, out responseStream);
+                        html = Net.ReadHtmlFromURL(url, timeout, cookieContainer, encoding, autoRedirect,
+                            referer, reserved7, acceptLanguage, keepAlive, out outstatus, out statusDescription,
+                            out responseUrl, proxy, savePack, username, password, userAgent, reserved18,
+                            reserved19, reserved20, reserved21, header,
+                            out success, out responseStream);
                         break;
                     }
                     catch (WebException wex)
@@ -304,18 +304,18 @@ namespace CR_Plugin
                     }
                 }
 
-                if (analyzetSite > 0)
+                if (saveHtml > 0)
                 {
                     check_html = html;
                 }
 
-                if (_Cookies > 0)
+                if (cookieMode > 0)
                 {
                     cookies = cookieContainer;
                 }
 
                 //续传读取状态
-                if ((_Cookies <= 2) && (!(responseStream == null)))
+                if ((cookieMode <= 2) && (!(responseStream == null)))
                 {
                     // ReSharper disable once PossibleNullReferenceException
                     responseStream.Close();
@@ -361,11 +361,11 @@ namespace CR_Plugin
                             return false;
                         }
 
-                        var checkval1 = true;
-                        // _WhileParameterValue is 2, so checkval1 stays true.
-                        if (_WhileParameterValue > 2)
+                        var reportNoMatch = true;
+                        // analyzeMode is 2, so reportNoMatch stays true.
+                        if (analyzeMode > 2)
                         {
-                            checkval1 = (_PluralityTopixs);
+                            reportNoMatch = (reportNoMatchOption);
                         }
 
                         if (firstRound)
@@ -382,7 +382,7 @@ namespace CR_Plugin
 
                             if ((matches == null))
                             {
-                                if (checkval1)
+                                if (reportNoMatch)
                                 {
                                     WriteError("AnalyzeText使用正则表达式分析时没有找到任何匹配结果",
                                         Convert.ToString(domain_exp) +
