@@ -45,7 +45,7 @@ try
         }
 
         // The probe timeout is in milliseconds, so this is 30 seconds.
-        int dingfatimeout = 30000;
+        int probeTimeout = 30000;
         string urlPattern = string.Empty;
         string referer = string.Empty;
         string statusText = string.Empty;
@@ -53,7 +53,7 @@ try
         string contentTypePattern = string.Empty;
         // With int.MinValue as the size floor, the ContentLength check below can never fail. That
         // holds even when ContentLength is -1 for an unknown length.
-        Int64 getopenSize = int.MinValue;
+        Int64 minContentLength = int.MinValue;
 
         string url = check_url.ToString();
         string redirectUrl = url;
@@ -65,7 +65,7 @@ try
         {
             HttpWebRequest myRequest = WebRequest.Create(url) as HttpWebRequest;
             myRequest.UserAgent = CrazyRobotTools.CRSetting.GetIEUserAgent();
-            myRequest.Timeout = dingfatimeout;
+            myRequest.Timeout = probeTimeout;
             myRequest.Referer = referer;
             myRequest.Headers.Add("Accept-Encoding", "gzip, deflate");
             myRequest.Headers.Add("UA-CPU", "x86");
@@ -96,8 +96,8 @@ try
                 redirectUrl = new Uri(myRequest.RequestUri, myResponse.Headers["Location"]).ToString();
             }
 
-            bool flag = true;
-            // urlPattern, contentTypePattern and getopenSize are fixed above so that all three
+            bool urlMatched = true;
+            // urlPattern, contentTypePattern and minContentLength are fixed above so that all three
             // flags stay true. As a result, isok is true exactly when GetResponse returns without
             // throwing.
             if (urlPattern != string.Empty)
@@ -106,26 +106,26 @@ try
 
                 Match m = re.Match(responseUrl);
                 if (!m.Success)
-                    flag = false;
+                    urlMatched = false;
 
                 Match m2 = re.Match(redirectUrl);
                 if (!m2.Success)
-                    flag = false;
+                    urlMatched = false;
             }
 
-            bool flag2 = true;
+            bool typeMatched = true;
             if (contentTypePattern != string.Empty)
             {
                 Regex re = new Regex(contentTypePattern, RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.ECMAScript);
                 Match m = re.Match(myResponse.ContentType);
                 if (!m.Success)
-                    flag2 = false;
+                    typeMatched = false;
             }
-            bool flag3 = true;
-            if (myResponse.ContentLength < getopenSize)
-                flag3 = false;
+            bool lengthMatched = true;
+            if (myResponse.ContentLength < minContentLength)
+                lengthMatched = false;
             // All three checks must pass. Any one failing skips the whole content fetch below.
-            isok = (flag && flag2 && flag3);
+            isok = (urlMatched && typeMatched && lengthMatched);
             statusText = myResponse.StatusCode.ToString();
             contentLength = myResponse.ContentLength;
         }
@@ -160,7 +160,7 @@ try
 	if (isok)
 	{
 		string urlfangwen = check_url.ToString();
-        Int64 capacity = 3;
+        Int64 maxAttempts = 3;
 
         Int64 readTimeout = 3000;
         string charactorSet = string.Empty;
@@ -171,16 +171,16 @@ try
         bool autoRedirect = false;
         autoRedirect = true;
 
-        string cookies_dingyi = string.Empty;
-        cookies_dingyi = "".ToString();
+        string pageReferer = string.Empty;
+        pageReferer = "".ToString();
 
         string startTag = string.Empty;
         startTag = "".ToString();
 
-        string endTag = string.Empty;
-        endTag = "".ToString();
+        string acceptLanguage = string.Empty;
+        acceptLanguage = "".ToString();
 
-        bool convertLt1Code = true;
+        bool keepAlive = true;
 
         string postDataStr = string.Empty;
         postDataStr = "".ToString();
@@ -221,29 +221,29 @@ try
         Dictionary<string, string> headDic = null;
 
         string htmlform = string.Empty;
-        string html1 = string.Empty;
+        string responseUrl = string.Empty;
         // This starts as "Error" so that if all attempts throw without giving a status, the "ok"
         // test below fails and parsing is skipped.
-        string htmlform1 = "Error";
-        string postDataStrParam = string.Empty;
+        string status = "Error";
+        string statusDescription = string.Empty;
 
         int i1 = 0;
-        bool iswrite1form = false;
-        System.IO.Stream myFile1 = null;
+        bool success = false;
+        System.IO.Stream responseStream = null;
 
         // There are up to three attempts. A normal return breaks out at once. A WebException keeps
         // the body of the error response if there is one, but still leads to another attempt.
-        while (i1 < capacity)
+        while (i1 < maxAttempts)
         {
             i1++;
             try
             {
                 htmlform = CrazyRobotTools.Net.ReadHtmlFromURL(urlfangwen, readTimeout, cookiecon, charactorSet, autoRedirect,
-                                                             cookies_dingyi,
-                                                             startTag, endTag, convertLt1Code, out htmlform1, out postDataStrParam, out html1,
+                                                             pageReferer,
+                                                             startTag, acceptLanguage, keepAlive, out status, out statusDescription, out responseUrl,
                                                              postDataStr, uploadFilePath, formField, formFileMime, UserAgent1, referer1,
                                                              iswrite, iswrite1, iswrite2,
-                                                             headDic, out iswrite1form, out myFile1);
+                                                             headDic, out success, out responseStream);
                 break;
             }
             catch (WebException ex)
@@ -252,7 +252,7 @@ try
                 if (ex.Response != null)
                 {
                     HttpWebResponse response = ex.Response as HttpWebResponse;
-                    htmlform1 = response.StatusCode.ToString();
+                    status = response.StatusCode.ToString();
                     // On an error response the body is still decoded. It uses the fixed charset,
                     // or detection from the stream when no charset was set.
                     MemoryStream ms = CrazyRobotTools.GZip.GetGzipStream(response);
@@ -273,7 +273,7 @@ try
                 }
                 else
                 {
-                    htmlform1 = ex.Status.ToString();
+                    status = ex.Status.ToString();
                 }
             }
             catch (Exception ex)
@@ -288,15 +288,15 @@ try
 
         cookies = cookiecon;
 
-        if (myFile1 != null)
+        if (responseStream != null)
         {
-            myFile1.Close();
-            myFile1.Dispose();
+            responseStream.Close();
+            responseStream.Dispose();
         }
 
         // The status comparison ignores case, so "OK" and "ok" both pass. Any other status leaves
         // ischeck at 0.
-        if (htmlform1.ToLower() == "ok")
+        if (status.ToLower() == "ok")
         {
             // The named group must be spelled exactly like the field charset, because matches are
             // copied into fields by group name. For example, content="text/html; charset=gbk"
@@ -391,7 +391,7 @@ try
         if (ischeck == 1)
         {
             string urlfangwen1 = check_url.ToString();
-            Int64 capacity1 = 3;
+            Int64 maxAttempts1 = 3;
 
             Int64 readTimeout1 = 3000;
             string charactorSet1 = string.Empty;
@@ -402,16 +402,16 @@ try
             bool autoRedirect1 = false;
             autoRedirect1 = true;
 
-            string cookies_dingyi1 = string.Empty;
-            cookies_dingyi1 = "".ToString();
+            string pageReferer1 = string.Empty;
+            pageReferer1 = "".ToString();
 
             string startTag1 = string.Empty;
             startTag1 = "".ToString();
 
-            string endTag1 = string.Empty;
-            endTag1 = "".ToString();
+            string acceptLanguage1 = string.Empty;
+            acceptLanguage1 = "".ToString();
 
-            bool convertLt1Code1 = true;
+            bool keepAlive1 = true;
 
             string postDataStr1 = string.Empty;
             postDataStr1 = "".ToString();
@@ -450,26 +450,26 @@ try
             Dictionary<string, string> headDic1 = null;
 
             string htmlform12 = string.Empty;
-            string html12 = string.Empty;
+            string responseUrl1 = string.Empty;
             // As in the first fetch, "Error" keeps parsing off unless some attempt sets a status.
-            string htmlform12_1 = "Error";
-            string postDataStrParam1 = string.Empty;
+            string status1 = "Error";
+            string statusDescription1 = string.Empty;
 
             int i12 = 0;
-            bool iswrite1form1 = false;
-            System.IO.Stream myFile11 = null;
+            bool success1 = false;
+            System.IO.Stream responseStream1 = null;
 
-            while (i12 < capacity1)
+            while (i12 < maxAttempts1)
             {
                 i12++;
                 try
                 {
                     htmlform12 = CrazyRobotTools.Net.ReadHtmlFromURL(urlfangwen1, readTimeout1, cookiecon1, charactorSet1, autoRedirect1,
-                                                                 cookies_dingyi1,
-                                                                 startTag1, endTag1, convertLt1Code1, out htmlform12_1, out postDataStrParam1, out html12,
+                                                                 pageReferer1,
+                                                                 startTag1, acceptLanguage1, keepAlive1, out status1, out statusDescription1, out responseUrl1,
                                                                  postDataStr1, uploadFilePath1, formField1, formFileMime1, UserAgent2, referer2,
                                                                  iswrite3, iswrite4, iswrite5,
-                                                                 headDic1, out iswrite1form1, out myFile11);
+                                                                 headDic1, out success1, out responseStream1);
                     break;
                 }
                 catch (WebException ex)
@@ -478,7 +478,7 @@ try
                     if (ex.Response != null)
                     {
                         HttpWebResponse response = ex.Response as HttpWebResponse;
-                        htmlform12_1 = response.StatusCode.ToString();
+                        status1 = response.StatusCode.ToString();
                         MemoryStream ms = CrazyRobotTools.GZip.GetGzipStream(response);
                         Encoding encode;
 
@@ -497,7 +497,7 @@ try
                     }
                     else
                     {
-                        htmlform12_1 = ex.Status.ToString();
+                        status1 = ex.Status.ToString();
                     }
                 }
                 catch (Exception ex)
@@ -512,13 +512,13 @@ try
 
             cookies = cookiecon1;
 
-            if (myFile11 != null)
+            if (responseStream1 != null)
             {
-                myFile11.Close();
-                myFile11.Dispose();
+                responseStream1.Close();
+                responseStream1.Dispose();
             }
 
-            if (htmlform12_1.ToLower() == "ok")
+            if (status1.ToLower() == "ok")
             {
                 // The group name must match the field title. [\S|\s] is used so the match can run
                 // across line breaks. The lazy match stops at the first </title> after each
@@ -805,8 +805,8 @@ try
                                 break;
                             }
 
-                            string kongbaitempstr = keywords.ToString();
-                            keywords = ClearHtml.ClearHtmlClass.ClearHtml(kongbaitempstr, true);
+                            string keywordsText = keywords.ToString();
+                            keywords = ClearHtml.ClearHtmlClass.ClearHtml(keywordsText, true);
                         }
                         ms3 = null;
                         mCount3 = -1;
@@ -900,8 +900,8 @@ try
                                 break;
                             }
 
-                            string kongbaitempstr = Description.ToString();
-                            Description = ClearHtml.ClearHtmlClass.ClearHtml(kongbaitempstr, true);
+                            string descriptionText = Description.ToString();
+                            Description = ClearHtml.ClearHtmlClass.ClearHtml(descriptionText, true);
                         }
                         ms3 = null;
                         mCount3 = -1;
