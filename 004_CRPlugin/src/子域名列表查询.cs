@@ -244,10 +244,10 @@ namespace CR_Plugin
 						// readCharset is still empty here, so this always chooses "utf-8".
 						readCharset = readCharset=="auto" ? string.Empty : "utf-8";
 					}
-					bool readOptionA = false;
+					bool readAutoRedirect = false;
 					if(readParamCount>4)
 					{
-						readOptionA = true;
+						readAutoRedirect = true;
 					}
 					string readReferer = string.Empty;
 					if(readParamCount>5)
@@ -259,15 +259,15 @@ namespace CR_Plugin
 					{
 						readParamA = "".ToString();
 					}
-					string readParamB = string.Empty;
+					string readAcceptLanguage = string.Empty;
 					if(readParamCount>7)
 					{
-						readParamB = "".ToString();
+						readAcceptLanguage = "".ToString();
 					}
-					bool readOptionB = true;
+					bool readKeepAlive = true;
 					if(readParamCount>8)
 					{
-						readOptionB = true;
+						readKeepAlive = true;
 					}
 					string readPostData = string.Empty;
 					if(readParamCount>9)
@@ -330,9 +330,9 @@ namespace CR_Plugin
 							readSession = sessionData as Dictionary<string, string>;
 					}
 					string readHtml = string.Empty;
-					string readExtra = string.Empty;
+					string readResponseUrl = string.Empty;
 					string readStatus = "Error";
-					string readMessage = string.Empty;
+					string readStatusDescription = string.Empty;
 					int tryCount = 0;
 					bool readFlag = false;
 					Stream readStream = null;
@@ -342,7 +342,7 @@ namespace CR_Plugin
 						tryCount++;
 						try
 						{
-							readHtml = CrazyRobotTools.Net.ReadHtmlFromURL(readUrl, readTimeout, readCookies, readCharset, readOptionA, readReferer, readParamA, readParamB, readOptionB, out readStatus, out readMessage, out readExtra, readPostData, readFilePath, readParamC, readParamD, readUserAgent, readProxyValue, readOptionC, readOptionD, readOptionE, readSession, out readFlag, out readStream);
+							readHtml = CrazyRobotTools.Net.ReadHtmlFromURL(readUrl, readTimeout, readCookies, readCharset, readAutoRedirect, readReferer, readParamA, readAcceptLanguage, readKeepAlive, out readStatus, out readStatusDescription, out readResponseUrl, readPostData, readFilePath, readParamC, readParamD, readUserAgent, readProxyValue, readOptionC, readOptionD, readOptionE, readSession, out readFlag, out readStream);
 							break;
 						}
 						catch(WebException readError)
