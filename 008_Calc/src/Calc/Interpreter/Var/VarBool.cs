@@ -21,10 +21,8 @@ namespace Calc.Interpreter.Var
         /// </summary>
         private readonly bool value;
 
-        // [ method definitions ]
         public VarBool(bool val)
         {
-            // 1 Init basic field values :
             this.value  =  val;
         }
 
@@ -32,7 +30,6 @@ namespace Calc.Interpreter.Var
         {
             get
             {
-                // 0 Default routed implementation :
                 return VarType.BOOL;
             }
         }
@@ -189,12 +186,10 @@ namespace Calc.Interpreter.Var
         /// </summary>
         public override bool Equals(object obj)
         {
-            // 0 :
             if (obj is VarBool == false){
                 return false;
             }
 
-            // 1 :
             return Equals((VarBool) obj);
         }
 
@@ -204,10 +199,8 @@ namespace Calc.Interpreter.Var
         /// </summary>
         public override int GetHashCode()
         {
-            // 0 :
             int i1  = (value ? 1 : 0).GetHashCode();
 
-            // 1 :
             return (this.GetType().FullName+"(").GetHashCode() ^ i1 ^ ")".GetHashCode();
         }
 
@@ -216,7 +209,6 @@ namespace Calc.Interpreter.Var
         /// </summary>
         public bool Equals(VarBool other)
         {
-            // 0 Default routed implementation :
             return this.value == other.value;
         }
 

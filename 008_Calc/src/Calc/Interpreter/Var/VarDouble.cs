@@ -14,10 +14,8 @@ namespace Calc.Interpreter.Var
         /// </summary>
         private readonly double value;
 
-        // [ method definitions ]
         public VarDouble(double val)
         {
-            // 1 Init basic field values :
             this.value = val;
         }
 
@@ -25,7 +23,6 @@ namespace Calc.Interpreter.Var
         {
             get
             {
-                // 0 Default routed implementation :
                 return VarType.DOUBLE;
             }
         }
@@ -220,13 +217,11 @@ namespace Calc.Interpreter.Var
         /// </summary>
         public override bool Equals(object obj)
         {
-            // 0 :
             if (obj is VarDouble == false)
             {
                 return false;
             }
 
-            // 1 :
             return Equals((VarDouble) obj);
         }
 
@@ -236,10 +231,8 @@ namespace Calc.Interpreter.Var
         /// </summary>
         public override int GetHashCode()
         {
-            // 0 :
             int i1 = this.value.GetHashCode();
 
-            // 1 :
             return (this.GetType().FullName + "(").GetHashCode() ^ i1 ^ ")".GetHashCode();
         }
 
@@ -248,7 +241,6 @@ namespace Calc.Interpreter.Var
         /// </summary>
         public bool Equals(VarDouble other)
         {
-            // 0 Default routed implementation :
             return this.value == other.value;
         }
 
