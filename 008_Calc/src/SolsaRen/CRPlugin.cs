@@ -437,8 +437,7 @@ namespace SolsaRen
             // swaps in is therefore visible to this method's caller. The delegate also receives a
             // reference to itself, so it can start nested runs the same way. The returned list
             // comes back untouched, and a null IStartRunCRFun throws NullReferenceException.
-            IList<int> m_List = IStartRunCRFun(m_CRPlugin, m_AnalyzeCode, m_CRVariable, m_CRFileName, ref m_BreakPointFun, ref IStartRunCRFun, ref WriteLineFun, ref WriteFun);
-            return m_List;
+            return IStartRunCRFun(m_CRPlugin, m_AnalyzeCode, m_CRVariable, m_CRFileName, ref m_BreakPointFun, ref IStartRunCRFun, ref WriteLineFun, ref WriteFun);
         }
 
         /// <summary>

@@ -199,9 +199,7 @@ namespace Calc.Interpreter.Var
         /// </summary>
         public override int GetHashCode()
         {
-            int i1  = (value ? 1 : 0).GetHashCode();
-
-            return (this.GetType().FullName+"(").GetHashCode() ^ i1 ^ ")".GetHashCode();
+            return (this.GetType().FullName+"(").GetHashCode() ^ (value ? 1 : 0).GetHashCode() ^ ")".GetHashCode();
         }
 
         /// <summary>

@@ -231,9 +231,7 @@ namespace Calc.Interpreter.Var
         /// </summary>
         public override int GetHashCode()
         {
-            int i1 = this.value.GetHashCode();
-
-            return (this.GetType().FullName + "(").GetHashCode() ^ i1 ^ ")".GetHashCode();
+            return (this.GetType().FullName + "(").GetHashCode() ^ this.value.GetHashCode() ^ ")".GetHashCode();
         }
 
         /// <summary>

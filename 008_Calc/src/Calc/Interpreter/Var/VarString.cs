@@ -180,7 +180,7 @@ namespace Calc.Interpreter.Var
 		{
 			// Truthiness goes through toInt, so "0" is false and "7" is true. Non-numeric text
 			// such as "true" throws rather than returning false.
-			return((bool)(toInt() != 0)); 
+			return(toInt() != 0); 
 		}
 
 
