@@ -22,14 +22,14 @@ namespace CrazyRobotTools
        public IntPtr FindMainWindow(int _processId)
        {
            this._processId = _processId;
-           _bestHandle = (IntPtr)0;
+           _bestHandle = IntPtr.Zero;
            WindowEnumerator.EnumWindows(EnumWindowsProc, IntPtr.Zero);
            return _bestHandle;
        }
        private bool IsMainWindow(IntPtr handle)
        {
            // Qualifies only when GetWindow finds no owner and the window is visible.
-           return WindowEnumerator.GetWindow(new HandleRef(this, handle), 4 /* GW_OWNER */) == (IntPtr)0 && WindowApi.IsWindowVisible(handle) != 0;
+           return WindowEnumerator.GetWindow(new HandleRef(this, handle), 4 /* GW_OWNER */) == IntPtr.Zero && WindowApi.IsWindowVisible(handle) != 0;
        }
        private bool EnumWindowsProc(IntPtr hWnd, IntPtr lParam)
        {
