@@ -137,16 +137,16 @@ namespace SolsaRen
         {
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private string GetListEntry(ref List<string> i, string k)
+        private string GetListEntry(ref List<string> list, string entry)
         {
             return null;
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private void AddListEntry(ref List<string> i, string k)
+        private void AddListEntry(ref List<string> list, string entry)
         {
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static bool IsValid(object i)
+        private static bool IsValid(object value)
         {
             return true;
         }
@@ -163,20 +163,20 @@ namespace SolsaRen
                 string m_Line = m_Lines[i].Trim();
                 if (m_Line.Length == 0 || m_Line.StartsWith("//"))
                     continue;
-                int m_Line1 = i + 1;
+                int m_LineNumber = i + 1;
                 Match m_Match = StatementPattern.Match(m_Line);
                 CRPlugin m_Prototype = null;
                 if (!m_Match.Success || CRPluginList == null || !CRPluginList.TryGetValue(m_Match.Groups["Name"].Value, out m_Prototype))
                 {
                     HasError = true;
-                    LastErrorMessage = "第" + m_Line1 + "行: " + (m_Match.Success ? "没有找到命令 " + m_Match.Groups["Name"].Value : "语法错误 " + m_Line);
+                    LastErrorMessage = "第" + m_LineNumber + "行: " + (m_Match.Success ? "没有找到命令 " + m_Match.Groups["Name"].Value : "语法错误 " + m_Line);
                     if (WriteLineOutput != null)
                         WriteLineOutput(LastErrorMessage);
                     continue;
                 }
                 if (m_Prototype.CRPluginList == null)
                     m_Prototype.CRPluginList = new List<CRPlugin>(CRPluginList.Values);
-                CRPlugin m_Plugin = m_Prototype.CreateObject(m_Prototype.PluginName, m_Match.Groups["Expression"].Value, m_Line1, m_Line1);
+                CRPlugin m_Plugin = m_Prototype.CreateObject(m_Prototype.PluginName, m_Match.Groups["Expression"].Value, m_LineNumber, m_LineNumber);
                 SetPluginHost(m_Plugin);
                 if (m_LastPluginInfo != null)
                 {
@@ -192,7 +192,7 @@ namespace SolsaRen
                     m_FirstPluginInfo = m_Plugin;
                 m_Plugin.FirstCRPlugin = m_FirstPluginInfo;
                 CRPluginByQueue.Add(m_Plugin);
-                CRPluginByEditorLine[m_Line1] = m_Plugin;
+                CRPluginByEditorLine[m_LineNumber] = m_Plugin;
                 m_LastPluginInfo = m_Plugin;
             }
             if (m_LastPluginInfo != null)
@@ -260,9 +260,9 @@ namespace SolsaRen
         /// null instead of throwing; callers must null-check the result.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private static string[] AsStringArray(object i)
+        private static string[] AsStringArray(object value)
         {
-            return i as string[];
+            return value as string[];
         }
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private string GetText()

@@ -217,7 +217,7 @@ namespace SolsaRen
         /// <summary>
         /// Assignment, binary, unary and variable nodes each get their own callback, as do the four
         /// literal kinds (double, bool, string and int), matching the node types in
-        /// Calc.Parser.Expressions.
+        /// Calc.AST.
         /// </summary>
         public void visitExpAssign(ExpAssign exp)
         {
