@@ -42,8 +42,8 @@ namespace PluginManager
             IDictionary<string, CRPlugin> m_AllPlugins = new Dictionary<string, CRPlugin>();
 
             // Sorting by the lower-cased path gives a fixed load order whatever the letter case.
-            foreach (string i in FilesList.OrderBy(q => q.ToLower()).ToList())
-                Process(i, ref m_AllPlugins, pluginsAllow);
+            foreach (string m_File in FilesList.OrderBy(q => q.ToLower()).ToList())
+                Process(m_File, ref m_AllPlugins, pluginsAllow);
 
             // Раскладываем плагины по группам (группа - часть ключа до первой точки)
             IDictionary<string, IDictionary<string, CRPlugin>> m_PluginList = new Dictionary<string, IDictionary<string, CRPlugin>>();
@@ -96,7 +96,7 @@ namespace PluginManager
         }
 
         private static void AddPlugin(IDictionary<string, CRPlugin> m_PluginList, 
-                                                                            Type i, 
+                                                                            Type m_PluginType, 
                                                         Dictionary<string, string> pluginsAllow)
         {
             // Обрабатываем только те, которые нам нужны, если список пустой, то значит - всё
@@ -105,12 +105,12 @@ namespace PluginManager
                 // Matching is by the type's short Name, so classes with the same name in different
                 // namespaces share one allowed entry. A non-null but empty list lets nothing
                 // through.
-                if (pluginsAllow.ContainsKey(i.Name))
+                if (pluginsAllow.ContainsKey(m_PluginType.Name))
                 { 
                     // Guid.ToString() gives lowercase hyphenated digits without braces, so the
                     // allowed value must be written exactly that way; an uppercase or braced GUID
                     // is rejected.
-                    if (pluginsAllow[i.Name] != i.GUID.ToString())
+                    if (pluginsAllow[m_PluginType.Name] != m_PluginType.GUID.ToString())
                     {
                         // Несоответствие DLL - либо нет, безопасности для загрузки плагина.
                         // Попытка загрузить не тот плагин что надо.
@@ -129,7 +129,7 @@ namespace PluginManager
             // The type needs a public parameterless constructor. The instance is created before
             // its PluginType is checked, so a type of any other kind is constructed and then not
             // stored.
-            var m_plugin = (CRPlugin)Activator.CreateInstance(i);
+            var m_plugin = (CRPlugin)Activator.CreateInstance(m_PluginType);
 
             // codeplugin
             if (m_plugin.PluginType.ToString() == XCRPluginType.Code.ToString())
@@ -165,21 +165,21 @@ namespace PluginManager
         /// Returns null both for a missing file and for an empty one; otherwise it reads the whole
         /// file into one array sized from its length.
         /// </summary>
-        public static byte[] ReadFileBytes(string symbolsName)
+        public static byte[] ReadFileBytes(string fileName)
         {
-            if (!File.Exists(symbolsName))
+            if (!File.Exists(fileName))
                 return null;
 
-            int byteCount = (int)new System.IO.FileInfo(symbolsName).Length;
+            int byteCount = (int)new System.IO.FileInfo(fileName).Length;
             if (byteCount == 0)
                 return null;
-            byte[] symbols = new byte[byteCount];
-            using (System.IO.FileStream fileStream = new System.IO.FileStream(symbolsName, FileMode.Open, FileAccess.Read))
+            byte[] bytes = new byte[byteCount];
+            using (System.IO.FileStream fileStream = new System.IO.FileStream(fileName, FileMode.Open, FileAccess.Read))
             {
-                fileStream.Read(symbols, 0, symbols.Length);
+                fileStream.Read(bytes, 0, bytes.Length);
                 fileStream.Close();
             }
-            return symbols;
+            return bytes;
         }
 
     }
