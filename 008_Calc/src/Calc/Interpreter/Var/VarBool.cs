@@ -3,7 +3,7 @@
  * Each operation returns a new VarBool, and any other operator throws InterpreterException. The
  * right operand is always read through its toBoolean, so a VarBool can be combined with any
  * Variable. IConvertible maps true to 1 and false to 0 for numeric targets. Equality holds against
- * raw bool values.
+ * another VarBool of the same value.
  */
 using System;
 using Calc.AST;

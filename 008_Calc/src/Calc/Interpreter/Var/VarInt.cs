@@ -308,7 +308,7 @@ namespace Calc.Interpreter.Var
 		//
 		public TypeCode GetTypeCode()
 		{
-			// Reports Int32, the same type that toObject boxes.
+			// Reports Int32, although toObject boxes the value as a long.
 			return TypeCode.Int32;
 		}
 
